@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Maps;
+using System.Threading.Tasks;
+using TelteRex.Models;
+using Xamarin.Essentials;
+using Map = Xamarin.Forms.Maps.Map;
+using Position = Xamarin.Forms.Maps.Position;
+using Location = TelteRex.Models.Places.Location;
+using AppContext = TelteRex.Platform.AppContext;
+using TelteRex.ViewModels;
+using Newtonsoft.Json;
+using TelteRex.Platform;
+using TelteRex.Models.Places;
+
+namespace TelteRex.Views
+{
+	[DesignTimeVisible(false)]
+	public partial class MyMap : ContentPage
+	{
+		private Place currentPlace;
+		public string CarId { get; set; }
+
+		private List<Place> placesList = new List<Place>();
+
+		public MyMap()
+		{
+			InitializeComponent();
+			Task.Delay(2000);
+
+			UpdateMap();
+		}
+
+		protected async override void OnAppearing()
+		{
+			base.OnAppearing();
+
+			MessagingCenter.Subscribe<Object, Models.Positions.PositionEventArgs>(this, "NotificationReceived", (sender, message) =>
+			{
+				OnMessageReceived(sender, message);
+			});
+
+			await AppContext.Instance.signalRViewModel.UpdatePositions();
+
+			// CarId is read only after UpdatePositions completes. When it is null, no car is
+			// listened to, and OnDisappearing then has nothing to stop.
+			CarId = AppContext.Instance.signalRViewModel.CurrentCar;
+
+			if (CarId != null)
+			{
+				await AppContext.Instance.signalRViewModel.StartListeningToCar(CarId);
+			}
+		}
+
+
+		protected async override void OnDisappearing()
+		{
+			base.OnDisappearing();
+
+			// This stops only the car whose listening was started when the page appeared.
+			if (CarId != null)
+			{
+				await AppContext.Instance.signalRViewModel.StopListeningToCar(CarId);
+			}
+		}
+
+
+		void OnMessageReceived(Object sender, Models.Positions.PositionEventArgs msg)
+		{
+			// Position messages can arrive off the UI thread, and pins and the map region may only
+			// be changed on the main thread.
+			Device.BeginInvokeOnMainThread(() =>
+			{
+				MoveCar(msg);
+			});
+		}
+
+		private async void UpdateMap()
+		{
+
+
+			try
+			{
+				var trip = AppContext.Instance.MyGlobalTripsViewModel.CurrentTrip;
+
+				Place car = new Place();
+				car.PlaceName ="Bil";
+				car.Address = trip.pickup.street + ", " + trip.pickup.city;				
+				Location locactionPickupCar = new Location();
+				Xamarin.Essentials.Location locationPickupCar = (await Geocoding.GetLocationsAsync(trip.pickup.street + "," + trip.pickup.city))?.FirstOrDefault();
+				locactionPickupCar.lat = (float)locationPickupCar.Latitude;
+				locactionPickupCar.lng = (float)locationPickupCar.Longitude;
+				car.Location = locactionPickupCar;
+				car.Position = new Position(locactionPickupCar.lat, locactionPickupCar.lng);
+
+				// The car starts at the pickup address, with the same position as the pickup pin,
+				// until a live position arrives.
+				placesList.Add(car);
+                currentPlace = car;
+
+				Place pickup = new Place();
+				pickup.PlaceName = trip.pickup.description;
+				pickup.Address = trip.pickup.street + ", " + trip.pickup.city;
+				Location locactionPickup = new Location();
+				Xamarin.Essentials.Location location = (await Geocoding.GetLocationsAsync(trip.pickup.street + "," + trip.pickup.city))?.FirstOrDefault();
+				locactionPickup.lat = (float)location.Latitude;
+				locactionPickup.lng = (float)location.Longitude;
+				pickup.Location = locactionPickup;
+				pickup.Position = new Position(locactionPickup.lat, locactionPickup.lng);
+
+				placesList.Add(pickup);
+
+				Place dropoff = new Place();
+				dropoff.PlaceName = trip.dropOff.description;
+				dropoff.Address = trip.dropOff.street + ", " + trip.dropOff.city;
+				Location locationDropoff = new Location();
+				Xamarin.Essentials.Location locationDropoff_ = (await Geocoding.GetLocationsAsync(trip.dropOff.street + "," + trip.dropOff.city))?.FirstOrDefault();
+				locationDropoff.lat = (float)locationDropoff_.Latitude;
+				locationDropoff.lng = (float)locationDropoff_.Longitude;
+				dropoff.Location = locationDropoff;
+				dropoff.Position = new Position(locationDropoff.lat, locationDropoff.lng);
+
+				placesList.Add(dropoff);
+
+				
+				// Pins come from the item template, so the list is assigned only after all three
+				// places have been added.
+				TheMap.ItemsSource = placesList;
+
+				// Lås på pickup
+				TheMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(location.Latitude, location.Longitude), Distance.FromKilometers(10)));
+			}
+		
+			catch(Exception)
+			{
+
+			}
+
+		}
+
+
+		private async Task StartTimer()
+		{
+
+			Device.StartTimer(TimeSpan.FromSeconds(5), () =>
+			{
+				MoveCar(new Models.Positions.PositionEventArgs());
+				return true;
+			});
+		}
+
+		/// <summary>
+		/// This updates every pin labelled "Bil" and recentres the map on the new position with a
+		/// 10 km radius.
+		/// </summary>
+		private void MoveCar(Models.Positions.PositionEventArgs pos)
+		{
+			foreach (var pin in TheMap.Pins)
+			{
+				// The car pin is found by its label, which the item template binds to PlaceName,
+				// so this must match the "Bil" set when the car place is built.
+				if (pin != null && pin.Label == "Bil")
+				{
+					// Only positions with both latitude and longitude above zero move the car, so
+					// an all-zero default position changes nothing.
+					if (pos.Longitude > 0 && pos.Latitude > 0)
+					{
+
+						double newLng = pin.Position.Longitude;
+						double newLat = pin.Position.Latitude;
+
+						// Get current position and update pin with new Lat and Lng
+						newLng = pos.Longitude;
+						newLat = pos.Latitude;
+						 
+						Position position = new Position(newLat, newLng);
+						pin.Position = position;
+
+						// Lås på bil
+						TheMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(newLat, newLng), Distance.FromKilometers(10)));
+					}
+				}
+			}
+		}
+	}
+}
