@@ -1,7 +1,7 @@
 using TelteRex.Models.Trips;
 using System;
 
-namespace TelteRex
+namespace TelteRex.Models.Notifications
 {
 /// <summary>
 /// Shape of a push payload; Newtonsoft.Json binds by property name, so the lowercase names must
@@ -12,10 +12,10 @@ public class Aps
         public string alert { get; set; }
         public string message { get; set; }
         public string title { get; set; }
-        public _Event _event { get; set; }
+        public Event _event { get; set; }
     }
 
-    public class _Event
+    public class Event
     {
         public string name { get; set; }
         public Data data { get; set; }
@@ -23,7 +23,7 @@ public class Aps
 
     public class Data
     {
-        public int Id { get; set; }
+        public int id { get; set; }
         /// <summary>
         /// Left as object so any JSON token binds here; callers must check the runtime type before
         /// use.
@@ -38,7 +38,7 @@ public class Aps
         public bool IsCancelled { get; set; }
         public object RegistrationNumber { get; set; }
         public int VehicleId { get; set; }
-        public int TravelerId { get; set; }
+        public int travelerId { get; set; }
         public DateTime PickupDateTime { get; set; }
         public DateTime DropOffDateTime { get; set; }
         public object SamtransVehicleId { get; set; }
@@ -46,7 +46,7 @@ public class Aps
         public int VehicleTypeId { get; set; }
         public string TravelerGivenName { get; set; }
         public object TravelerSurname { get; set; }
-        public TripState CurrentState { get; set; }
+        public TripState currentState { get; set; }
     }
 
 }

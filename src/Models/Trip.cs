@@ -1,4 +1,5 @@
 using TelteRex.Models.Drivers;
+using TelteRex.Models.Trips;
 using TelteRex.ViewModels;
 using System;
 using System.Text.Json.Serialization;

@@ -2,6 +2,8 @@ using TelteRex.ViewModels;
 
 namespace TelteRex.Models.Users
 {
+    using Trip = TelteRex.Models.Trips.Trip;
+
     /// <summary>
     /// A user account together with its traveler and trips. Note that organisationIds uses an "s"
     /// spelling here, while the traveler class spells it with a "z".

@@ -5,7 +5,7 @@ namespace TelteRex.Services.Settings
     /// <summary>
     /// Everything is async except Remove, which is synchronous.
     /// </summary>
-    public interface ISecureSetting
+    public partial interface ISecureSetting
     {
         void Remove();
 
@@ -19,7 +19,7 @@ namespace TelteRex.Services.Settings
     /// <summary>
     /// The token and its expiry are kept as separate secure settings.
     /// </summary>
-    public interface IUserSettings
+    public partial interface IUserSettings
     {
         ISecureSetting ApiToken { get; }
         ISecureSetting TokenExpires { get; }

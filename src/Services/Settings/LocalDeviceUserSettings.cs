@@ -4,11 +4,8 @@ using Xamarin.Essentials;
 
 namespace TelteRex.Services.Settings
 {
-    public interface IUserSettings
+    public partial interface IUserSettings
     {
-
-        ISecureSetting ApiToken { get; }
-        ISecureSetting TokenExpires { get; }
     }
 
     public class LocalDeviceUserSettings : IUserSettings

@@ -5,12 +5,8 @@ using Xamarin.Essentials;
 
 namespace TelteRex.Services.Settings
 {
-  public interface ISecureSetting
+  public partial interface ISecureSetting
     {
-        Task<string> Get();
-        Task Set(string value);
-        Task<bool> HasValue();
-        void Remove();
     }
 
     public class SecureSetting : ISecureSetting
