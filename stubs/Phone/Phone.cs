@@ -1,0 +1,543 @@
+// The phone stand-in: it does the phone's part for a Xamarin.Forms app with no phone and no
+// renderers. It installs the platform services, creates the app on its main thread and starts it,
+// shows the current screen as text and takes the typed commands a user's fingers would give.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace PhoneStandIn
+{
+    public partial class Phone : IDisposable
+    {
+        public const string Commands = "show | tap <what> | type <what> <text> | toggle <what> | pick <what> <item> | back | menu [<item>] | go <route> | push [silent] <message> | sleep | resume | theme light|dark | wait <seconds> | quit";
+
+        // How long the main thread must stay quiet before the screen is read, and the longest wait.
+        public static TimeSpan Settle { get; set; } = TimeSpan.FromMilliseconds(300);
+        public static TimeSpan Longest { get; set; } = TimeSpan.FromSeconds(15);
+
+        private readonly MainLoop _loop = new MainLoop();
+        private readonly PlatformServices _services;
+        private readonly List<object> _dialogs = new List<object>();
+        private readonly List<string> _notes = new List<string>();
+        private ScreenText _screen = new ScreenText();
+
+        private Phone()
+        {
+            var platform = System.Environment.GetEnvironmentVariable("TELTEREX_PLATFORM");
+            var ios = string.Equals(platform, "iOS", StringComparison.OrdinalIgnoreCase);
+            _services = new PlatformServices(_loop, ios ? Device.iOS : Device.Android);
+            _loop.Crashed += e =>
+            {
+                Console.Error.WriteLine("[phone] the app crashed: " + e);
+                Note("the app crashed: " + e.GetBaseException().Message);
+            };
+            Device.PlatformServices = _services;
+            Device.Info = new PhoneDeviceInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
+            DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => Show(alert));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) => Show(sheet));
+        }
+
+        public Application App { get; private set; }
+
+        // "android" or "ios", as the app's IPlatform names it.
+        public bool IsIos => _services.RuntimePlatform == Device.iOS;
+
+        public List<Exception> Crashes { get; } = new List<Exception>();
+
+        // The screen as it is now, once the main thread is quiet.
+        public string Screen => Run("show");
+
+        // Starts the phone: on its main thread, the platform head's work (beforeApp), the app,
+        // SendStart and the first page appearing.
+        public static Phone Start(Action beforeApp, Func<Application> createApp)
+        {
+            var phone = new Phone();
+            phone._loop.Crashed += phone.Crashes.Add;
+            phone._loop.Invoke(() =>
+            {
+                beforeApp?.Invoke();
+                var app = createApp();
+                phone.App = app;
+                app.SendStart();
+                app.MainPage?.SendAppearing();
+                // The platform shows each new main page in place of the old one.
+                app.PropertyChanging += (s, e) =>
+                {
+                    if (e.PropertyName == nameof(Application.MainPage))
+                    {
+                        app.MainPage?.SendDisappearing();
+                    }
+                };
+                app.PropertyChanged += (s, e) =>
+                {
+                    if (e.PropertyName == nameof(Application.MainPage))
+                    {
+                        app.MainPage?.SendAppearing();
+                    }
+                };
+            });
+            phone.Read();
+            return phone;
+        }
+
+        // Runs one typed command and returns what it says, then the screen.
+        public string Run(string command)
+        {
+            var parts = (command ?? "").Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            var verb = parts.Length > 0 ? parts[0].ToLowerInvariant() : "show";
+            var rest = parts.Length > 1 ? parts[1].Trim() : "";
+            string said;
+            try
+            {
+                said = verb == "wait" ? Wait(rest) : _loop.Invoke(() => Do(verb, rest));
+            }
+            catch (Exception e)
+            {
+                said = $"{verb}: {e.Message}";
+            }
+            if (verb == "quit")
+            {
+                Dispose();
+                return said ?? "";
+            }
+            var screen = Read();
+            lock (_notes)
+            {
+                if (said != null)
+                {
+                    _notes.Insert(0, said);
+                }
+                if (_notes.Count > 0)
+                {
+                    screen = string.Join(System.Environment.NewLine, _notes.Select(n => "! " + n)) + System.Environment.NewLine + screen;
+                    _notes.Clear();
+                }
+            }
+            return screen;
+        }
+
+        public void Dispose()
+        {
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
+            _loop.Dispose();
+        }
+
+        private string Do(string verb, string rest)
+        {
+            switch (verb)
+            {
+                case "show":
+                case "quit":
+                    return null;
+                case "tap":
+                    var target = Find(rest);
+                    if (target.Tap == null)
+                    {
+                        return target.Element is Switch || target.Element is CheckBox ? Toggle(target) : $"[{target.Number}] is a field: type or pick in it";
+                    }
+                    target.Tap();
+                    return null;
+                case "type":
+                    return Type(rest);
+                case "toggle":
+                    return Toggle(Find(rest));
+                case "pick":
+                    return Pick(rest);
+                case "back":
+                    return Back();
+                case "menu":
+                    return Menu(rest);
+                case "go":
+                    return Go(rest);
+                case "push":
+                    var silent = rest.StartsWith("silent ", StringComparison.OrdinalIgnoreCase);
+                    MessagingCenter.Send<object, string>(App, silent ? "SilentNotificationReceived" : "NotificationReceived", silent ? rest.Substring(7).Trim() : rest);
+                    return null;
+                case "sleep":
+                    App.SendSleep();
+                    return null;
+                case "resume":
+                    App.SendResume();
+                    return null;
+                case "theme":
+                    if (!Enum.TryParse<OSAppTheme>(rest, true, out var theme) || theme == OSAppTheme.Unspecified)
+                    {
+                        return "theme light or theme dark";
+                    }
+                    _services.RequestedTheme = theme;
+                    App.TriggerThemeChanged(new AppThemeChangedEventArgs(theme));
+                    return null;
+                default:
+                    return "commands: " + Commands;
+            }
+        }
+
+        // A target of the last screen by its number, else by its text: the same text first, then
+        // the first that starts with it, then the first that holds it.
+        private Target Find(string what, IEnumerable<Target> among = null)
+        {
+            var targets = (among ?? _screen.Targets).ToList();
+            if (what.Length == 0)
+            {
+                throw new ArgumentException("say which: its number or its text");
+            }
+            if (int.TryParse(what, out var number))
+            {
+                return targets.FirstOrDefault(t => t.Number == number) ?? throw new ArgumentException($"there is no [{number}] on the screen");
+            }
+            return targets.FirstOrDefault(t => string.Equals(t.Text, what, StringComparison.OrdinalIgnoreCase))
+                ?? targets.FirstOrDefault(t => t.Text != null && t.Text.StartsWith(what, StringComparison.OrdinalIgnoreCase))
+                ?? targets.FirstOrDefault(t => t.Text != null && t.Text.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0)
+                ?? throw new ArgumentException($"there is no \"{what}\" on the screen");
+        }
+
+        // "type <what> <text>": <what> is a number or the field's text; the longest text that names
+        // a field wins, so "type E-post anna@example.com" works as well as "type 2 anna@example.com".
+        private string Type(string rest)
+        {
+            var fields = _screen.Targets.Where(t => t.Element is InputView || t.Element is DatePicker || t.Element is TimePicker).ToList();
+            Target target = null;
+            var text = "";
+            var space = rest.IndexOf(' ');
+            if (space > 0 && int.TryParse(rest.Substring(0, space), out _))
+            {
+                target = Find(rest.Substring(0, space), fields);
+                text = rest.Substring(space + 1);
+            }
+            else
+            {
+                foreach (var field in fields.Where(f => f.Text.Length > 0).OrderByDescending(f => f.Text.Length))
+                {
+                    if (rest.StartsWith(field.Text + " ", StringComparison.OrdinalIgnoreCase) || string.Equals(rest, field.Text, StringComparison.OrdinalIgnoreCase))
+                    {
+                        target = field;
+                        text = rest.Length > field.Text.Length ? rest.Substring(field.Text.Length + 1) : "";
+                        break;
+                    }
+                }
+            }
+            if (target == null)
+            {
+                throw new ArgumentException("type <field number or name> <text>");
+            }
+            switch (target.Element)
+            {
+                case Entry entry:
+                    entry.Text = text;
+                    ((IEntryController)entry).SendCompleted();
+                    break;
+                case InputView input:
+                    input.Text = text;
+                    break;
+                case DatePicker date:
+                    date.Date = DateTime.Parse(text, CultureInfo.InvariantCulture).Date;
+                    break;
+                case TimePicker time:
+                    time.Time = DateTime.Parse(text, CultureInfo.InvariantCulture).TimeOfDay;
+                    break;
+            }
+            return null;
+        }
+
+        private static string Toggle(Target target)
+        {
+            switch (target.Element)
+            {
+                case Switch toggle:
+                    toggle.IsToggled = !toggle.IsToggled;
+                    return null;
+                case CheckBox checkBox:
+                    checkBox.IsChecked = !checkBox.IsChecked;
+                    return null;
+                case SwitchCell cell:
+                    cell.On = !cell.On;
+                    return null;
+            }
+            return $"[{target.Number}] is not a switch or a check box";
+        }
+
+        // "pick <picker> <item>": the picker by number or title, the item by its text.
+        private string Pick(string rest)
+        {
+            foreach (var target in _screen.Targets.Where(t => t.Element is Picker))
+            {
+                var picker = (Picker)target.Element;
+                foreach (var name in new[] { target.Number.ToString(), target.Text })
+                {
+                    if (name.Length > 0 && rest.StartsWith(name + " ", StringComparison.OrdinalIgnoreCase))
+                    {
+                        var item = rest.Substring(name.Length + 1).Trim();
+                        var index = picker.Items.ToList().FindIndex(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase));
+                        if (index < 0)
+                        {
+                            return $"{target.Text} has no \"{item}\"; it has: {string.Join(", ", picker.Items)}";
+                        }
+                        picker.SelectedIndex = index;
+                        return null;
+                    }
+                }
+            }
+            return "pick <picker number or title> <item>";
+        }
+
+        // The phone's back button: it answers an alert with its cancel button, closes the menu,
+        // closes the top popup, else goes back in the app.
+        private string Back()
+        {
+            lock (_dialogs)
+            {
+                var dialog = _dialogs.LastOrDefault();
+                if (dialog != null)
+                {
+                    _dialogs.Remove(dialog);
+                    (dialog as AlertArguments)?.SetResult(false);
+                    (dialog as ActionSheetArguments)?.SetResult(((ActionSheetArguments)dialog).Cancel);
+                    return null;
+                }
+            }
+            if (App.MainPage is Shell shell && shell.FlyoutIsPresented)
+            {
+                shell.FlyoutIsPresented = false;
+                return null;
+            }
+            var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+            if (popup != null)
+            {
+                if (!popup.SendBackButtonPressed())
+                {
+                    Watch(PopupNavigation.Instance.PopAsync(), "back");
+                }
+                return null;
+            }
+            if (App.MainPage != null && !App.MainPage.SendBackButtonPressed())
+            {
+                return "nothing to go back to";
+            }
+            return null;
+        }
+
+        // "menu" opens the Shell's flyout; "menu <item>" also taps that item in it.
+        private string Menu(string rest)
+        {
+            if (!(App.MainPage is Shell shell))
+            {
+                return "this app has no menu";
+            }
+            shell.FlyoutIsPresented = true;
+            if (rest.Length > 0)
+            {
+                var screen = new ScreenText();
+                Flyout(screen, shell);
+                Find(rest, screen.Targets).Tap();
+            }
+            return null;
+        }
+
+        private string Go(string route)
+        {
+            if (!(App.MainPage is Shell shell))
+            {
+                return "this app has no Shell to go in";
+            }
+            Watch(shell.GoToAsync(route), "go " + route);
+            return null;
+        }
+
+        private string Wait(string seconds)
+        {
+            if (!double.TryParse(seconds, NumberStyles.Float, CultureInfo.InvariantCulture, out var time) || time < 0)
+            {
+                return "wait <seconds>";
+            }
+            Thread.Sleep(TimeSpan.FromSeconds(time));
+            return null;
+        }
+
+        // Reports the failure of work a command started but cannot wait for on the main thread.
+        private void Watch(Task task, string what)
+        {
+            task.ContinueWith(t => Note($"{what}: {t.Exception.GetBaseException().Message}"), TaskContinuationOptions.OnlyOnFaulted);
+        }
+
+        private void Note(string note)
+        {
+            lock (_notes)
+            {
+                _notes.Add(note);
+            }
+        }
+
+        private void Show(object dialog)
+        {
+            lock (_dialogs)
+            {
+                _dialogs.Add(dialog);
+            }
+        }
+
+        // Waits for the main thread to be quiet (and for a loading dialog to go), then reads the
+        // screen. Reading it can start work (a list row appearing loads more), so then it waits
+        // and reads again.
+        private string Read()
+        {
+            var end = DateTime.UtcNow + Longest;
+            for (var round = 0; round < 5; round++)
+            {
+                _loop.WaitIdle(Settle, end - DateTime.UtcNow);
+                while (UserDialogs.Instance.LoadingText != null && DateTime.UtcNow < end)
+                {
+                    Thread.Sleep(50);
+                    _loop.WaitIdle(Settle, end - DateTime.UtcNow);
+                }
+                var before = _loop.Runs;
+                _screen = _loop.Invoke(Draw);
+                _loop.WaitIdle(Settle, end - DateTime.UtcNow);
+                if ((_loop.Runs == before + 1 && UserDialogs.Instance.LoadingText == null) || DateTime.UtcNow >= end)
+                {
+                    break;
+                }
+            }
+            return _screen.Text;
+        }
+
+        private ScreenText Draw()
+        {
+            var screen = new ScreenText();
+            var loading = UserDialogs.Instance.LoadingText;
+            if (loading != null)
+            {
+                screen.Line("(loading" + (loading.Length > 0 ? ": " + ScreenText.Clean(loading) : "") + ")");
+            }
+            // A Shell renderer makes the page of the current content when it shows it.
+            var content = (App.MainPage as Shell)?.CurrentItem?.CurrentItem?.CurrentItem;
+            if (content != null)
+            {
+                ((IShellContentController)content).GetOrCreateContent();
+            }
+            var page = CurrentPage(App.MainPage);
+            var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+            // The platform draws these pages; a page shows its waiting alerts once it is drawn.
+            foreach (var shown in new[] { App.MainPage, page, popup })
+            {
+                if (shown != null)
+                {
+                    shown.IsPlatformEnabled = true;
+                }
+            }
+            object dialog;
+            lock (_dialogs)
+            {
+                dialog = _dialogs.LastOrDefault();
+            }
+            if (dialog != null)
+            {
+                Dialog(screen, dialog);
+            }
+            else if (App.MainPage is Shell shell && shell.FlyoutIsPresented)
+            {
+                Flyout(screen, shell);
+            }
+            else if (popup != null)
+            {
+                screen.Line($"(popup over \"{ScreenText.Clean(page?.Title)}\")");
+                screen.Page(popup);
+            }
+            else if (page != null)
+            {
+                screen.Page(page);
+                if (App.MainPage is Shell current && current.CurrentItem != null && Shell.GetTabBarIsVisible(page))
+                {
+                    var item = current.CurrentItem;
+                    screen.Tabs(item.Items, item.CurrentItem, s => item.CurrentItem = s);
+                    var section = item.CurrentItem;
+                    if (section != null)
+                    {
+                        screen.Tabs(section.Items, section.CurrentItem, c => section.CurrentItem = c);
+                    }
+                }
+            }
+            return screen;
+        }
+
+        // The page the user sees: the top modal page, else the current page of the Shell or of a
+        // navigation, tabbed or flyout page.
+        private static Page CurrentPage(Page page)
+        {
+            while (true)
+            {
+                var modal = page?.Navigation.ModalStack.LastOrDefault();
+                var next = modal ?? (page is Shell shell ? shell.CurrentPage
+                    : page is IPageContainer<Page> container ? container.CurrentPage
+                    : page is FlyoutPage flyout ? flyout.Detail
+                    : null);
+                if (next == null || next == page)
+                {
+                    return page;
+                }
+                page = next;
+            }
+        }
+
+        private void Dialog(ScreenText screen, object dialog)
+        {
+            if (dialog is AlertArguments alert)
+            {
+                screen.Line("# " + ScreenText.Clean(alert.Title));
+                screen.Line(ScreenText.Clean(alert.Message));
+                if (alert.Accept != null)
+                {
+                    screen.Line(ScreenText.Mark(screen.Add(alert.Accept, null, () => Answer(alert, () => alert.SetResult(true))), alert.Accept));
+                }
+                screen.Line(ScreenText.Mark(screen.Add(alert.Cancel, null, () => Answer(alert, () => alert.SetResult(false))), alert.Cancel));
+                return;
+            }
+            var sheet = (ActionSheetArguments)dialog;
+            screen.Line("# " + ScreenText.Clean(sheet.Title));
+            var buttons = (sheet.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { sheet.Destruction, sheet.Cancel }).Where(b => b != null);
+            foreach (var button in buttons)
+            {
+                screen.Line(ScreenText.Mark(screen.Add(button, null, () => Answer(sheet, () => sheet.SetResult(button))), button));
+            }
+        }
+
+        private void Answer(object dialog, Action setResult)
+        {
+            lock (_dialogs)
+            {
+                _dialogs.Remove(dialog);
+            }
+            setResult();
+        }
+
+        // The Shell's flyout: its header, its items and menu items, its footer.
+        private static void Flyout(ScreenText screen, Shell shell)
+        {
+            var controller = (IShellController)shell;
+            screen.Line("# Menu");
+            if (controller.FlyoutHeader != null)
+            {
+                screen.Show(controller.FlyoutHeader);
+            }
+            foreach (var element in controller.GenerateFlyoutGrouping().SelectMany(g => g))
+            {
+                var title = ScreenText.Clean(element is BaseShellItem item ? item.Title : (element as MenuItem)?.Text);
+                var current = element == shell.CurrentItem || element == shell.CurrentItem?.CurrentItem;
+                screen.Line(ScreenText.Mark(screen.Add(title, element, () => controller.OnFlyoutItemSelected(element)), title + (current ? " *" : "")));
+            }
+            if (controller.FlyoutFooter != null)
+            {
+                screen.Show(controller.FlyoutFooter);
+            }
+        }
+    }
+}
