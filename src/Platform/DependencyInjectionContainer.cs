@@ -1,4 +1,5 @@
 using TelteRex.Services;
+using TelteRex.Services.Administration;
 using TelteRex.Services.Settings;
 using TelteRex.Services.Trip;
 using TelteRex.Services.TripApi;
@@ -26,6 +27,7 @@ namespace TelteRex.Platform
             services.AddSingleton<ITravelerService, TravelerService>();
             services.AddSingleton<IB2CAuthClient, B2CAuthClient>();            
             services.AddSingleton<ITripService, TripService>();
+            services.AddSingleton<IAdministrationService, AdministrationService>();
 
             return services;
         }
