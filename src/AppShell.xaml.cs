@@ -9,12 +9,43 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using TelteRex.Analytic;
 using System.Reflection;
+using TelteRex.Views;
+using TelteRex.Views.Administration;
 
 namespace TelteRex
 {
     public partial class AppShell : Shell
     {
         SettingsViewModel _viewModel;
+
+        public AppShell()
+        {
+            InitializeComponent();
+            BindingContext = _viewModel = TelteRex.Platform.AppContext.Instance.settingsViewModel;
+            FlyoutFooterTemplate = CreateVersionTemplate();
+            PropertyChanged += AppShell_PropertyChanged;
+            setFlyout();
+
+            // Pages reached by pushing a route on top of the current one.
+            Routing.RegisterRoute(nameof(TripDetailPage), typeof(TripDetailPage));
+            Routing.RegisterRoute(nameof(MapPage), typeof(MapPage));
+            Routing.RegisterRoute(nameof(TestSettingPage), typeof(TestSettingPage));
+            Routing.RegisterRoute(nameof(AdminTravelerUsersPage), typeof(AdminTravelerUsersPage));
+            Routing.RegisterRoute(nameof(AdminTravelerEmailPage), typeof(AdminTravelerEmailPage));
+            Routing.RegisterRoute(nameof(AdminSetUserPage), typeof(AdminSetUserPage));
+            Routing.RegisterRoute(nameof(AdminControlUserPage), typeof(AdminControlUserPage));
+            Routing.RegisterRoute(nameof(AdminEditUserPage), typeof(AdminEditUserPage));
+            Routing.RegisterRoute(nameof(AdminRemoveUserPage), typeof(AdminRemoveUserPage));
+            Routing.RegisterRoute(nameof(AdminAddUserPage), typeof(AdminAddUserPage));
+            Routing.RegisterRoute(nameof(MyTripsTabPage), typeof(MyTripsTabPage));
+            Routing.RegisterRoute(nameof(MyTripFilterPage), typeof(MyTripFilterPage));
+            Routing.RegisterRoute(nameof(FilterPage), typeof(FilterPage));
+            Routing.RegisterRoute(nameof(MyMap), typeof(MyMap));
+            Routing.RegisterRoute(nameof(SignalRTest), typeof(SignalRTest));
+            Routing.RegisterRoute(nameof(PushPage), typeof(PushPage));
+            Routing.RegisterRoute(nameof(TestTabPage), typeof(TestTabPage));
+        }
+
         private void AppShell_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Shell raises PropertyChanged for many properties; only the flyout's presented state
@@ -198,6 +229,78 @@ namespace TelteRex
             }
 
 
+        }
+
+        /// <summary>
+        /// Builds the footer template. The labels bind to the inherited BindingContext, which must
+        /// expose VersionNumber and BuildNumber.
+        /// </summary>
+        private static DataTemplate CreateVersionTemplate()
+        {
+            // The factory runs on each instantiation, so every footer gets its own grid and
+            // labels.
+            return new DataTemplate(() =>
+            {
+                var grid = new Grid
+                {
+                    Padding = new Thickness(20, 80, 20, 80),
+                    BackgroundColor = Color.Transparent,
+                };
+
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+
+                var versionStack = new StackLayout
+                {
+                    AnchorX = 100,
+                    AnchorY = 1000,
+                    Orientation = StackOrientation.Horizontal,
+                };
+
+                Grid.SetRow(versionStack, 2);
+
+                var smallFontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+
+                var versionCaption = new Label
+                {
+                    FontSize = smallFontSize,
+                    TextColor = Color.White,
+                    Text = "Version:",
+                };
+
+                var versionValue = new Label
+                {
+                    FontSize = smallFontSize,
+                    TextColor = Color.White,
+                };
+                // The binding is by property name only. If the context lacks the property, the
+                // label stays blank and no exception is thrown.
+                versionValue.SetBinding(Label.TextProperty, new Binding("VersionNumber"));
+
+                var buildCaption = new Label
+                {
+                    FontSize = smallFontSize,
+                    TextColor = Color.White,
+                    Text = "Build:",
+                };
+
+                var buildValue = new Label
+                {
+                    FontSize = smallFontSize,
+                    TextColor = Color.White,
+                };
+                buildValue.SetBinding(Label.TextProperty, new Binding("BuildNumber"));
+
+                // The order of adding sets the left-to-right order: "Version:", value, "Build:",
+                // value.
+                versionStack.Children.Add(versionCaption);
+                versionStack.Children.Add(versionValue);
+                versionStack.Children.Add(buildCaption);
+                versionStack.Children.Add(buildValue);
+
+                grid.Children.Add(versionStack);
+
+                return grid;
+            });
         }
 
      

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using TelteRex.Models;
+using TelteRex.Services;
+using Xamarin.Forms;
 
 namespace TelteRex.ViewModels
 {
@@ -10,6 +13,8 @@ namespace TelteRex.ViewModels
     /// </summary>
     public class BaseViewModel : INotifyPropertyChanged
     {
+        public IDataStore<Item> DataStore => DependencyService.Get<IDataStore<Item>>();
+
         bool isBusy = false;
         public bool IsBusy
         {

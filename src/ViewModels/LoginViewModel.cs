@@ -236,7 +236,7 @@ namespace TelteRex.ViewModels
 
                         AppContext.Instance.MyGlobalTripsViewModel.AllTravelers = travelers;
                         AppContext.Instance.MyGlobalTripsViewModel.IsInitialized = false;
-                        TestSettingsGlobalViewModel tVm = AppContext.Instance.TestSettingsGlobalViewModel;
+                        TestSettingsViewModel tVm = AppContext.Instance.TestSettingsGlobalViewModel;
 
                         var expireInHours = 6;
                         await TempStorage.StoreTravelers(travelers, expireInHours);

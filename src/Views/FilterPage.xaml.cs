@@ -20,7 +20,7 @@ namespace TelteRex.Views
 
             // The view model is the shared global instance, so every filter value set on this page
             // is read by other screens that use the same object.
-            BindingContext = _viewModel = Platform.AppContext.Instance.MyGlobalTripsViewModel;
+            BindingContext = _viewModel = TelteRex.Platform.AppContext.Instance.MyGlobalTripsViewModel;
             // Each new page starts with an empty weekday list. Days are numbered 1 = Monday
             // through 7 = Sunday, which differs from DayOfWeek, where Sunday is 0.
             _viewModel.daysToFilter = new List<int>();

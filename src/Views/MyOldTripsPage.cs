@@ -230,10 +230,8 @@ namespace TelteRex.Views
                 foreach (object parent in parentValues)
                 {
                     // Each entry of parentValues is tried in order and the first one that has a
-                    // resource under the key wins. IsResourcesCreated is checked first so that
-                    // reading Resources does not create an empty dictionary on a provider that has
-                    // none.
-                    if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out object value))
+                    // resource under the key wins.
+                    if (parent is VisualElement provider && provider.Resources.TryGetValue(key, out object value))
                         return value;
                 }
                 // This is the fallback when no entry of parentValues has the key. The

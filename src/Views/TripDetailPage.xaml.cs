@@ -1,4 +1,5 @@
 using TelteRex.Analytic;
+using TelteRex.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -10,8 +11,22 @@ using Xamarin.Forms.Xaml;
 
 namespace TelteRex.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TripDetailPage : ContentPage
     {
+        bool hasAppeared;
+        TripDetailViewModel _viewModel;
+
+        public TripDetailPage()
+        {
+            InitializeComponent();
+            // Shell hands the page's query (TripId, TravelerId) on to this binding context.
+            BindingContext = _viewModel = new TripDetailViewModel();
+            BindableLayout.SetItemTemplate(ExtraServicesList, CreateAdditionalInfoTemplate());
+            CancelSwitch.Toggled += async (sender, e) => await _viewModel.CancelToggled(e.Value);
+            DriverPhoneButton.Clicked += async (sender, e) => await dPhone_Clicked(_viewModel.trip.driver.phone);
+        }
+
         /// <summary>
         /// Runs each time the page becomes visible, not only the first time, so the trip-selection
         /// flag is cleared on every return to this page.

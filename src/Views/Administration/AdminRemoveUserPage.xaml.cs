@@ -13,7 +13,7 @@ namespace TelteRex.Views.Administration
             InitializeComponent();
             // The page shares the app-wide view model instance, so removal state set elsewhere is
             // what this page binds to.
-            BindingContext = _viewModel = Platform.AppContext.Instance.adminTravelersViewModel;
+            BindingContext = _viewModel = TelteRex.Platform.AppContext.Instance.adminTravelersViewModel;
         }
     }
 }

@@ -4,6 +4,7 @@ using TelteRex.ViewModels;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using AppContext = TelteRex.Platform.AppContext;
 
 namespace TelteRex.Views.Administration
 {

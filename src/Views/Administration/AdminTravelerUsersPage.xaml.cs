@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using AppContext = TelteRex.Platform.AppContext;
 using TelteRex.ViewModels;
 using TelteRex.Platform;
 

@@ -6,6 +6,7 @@ using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Services;
+using Rg.Plugins.Popup.Extensions;
 using TelteRex.CustomComponents;
 using System.Threading;
 
