@@ -218,10 +218,11 @@ namespace PhoneStandIn
             {
                 foreach (var field in fields.Where(f => f.Text.Length > 0).OrderByDescending(f => f.Text.Length))
                 {
-                    if (rest.StartsWith(field.Text + " ", StringComparison.OrdinalIgnoreCase) || string.Equals(rest, field.Text, StringComparison.OrdinalIgnoreCase))
+                    var name = Named(rest, field);
+                    if (name != null)
                     {
                         target = field;
-                        text = rest.Length > field.Text.Length ? rest.Substring(field.Text.Length + 1) : "";
+                        text = rest.Length > name.Length ? rest.Substring(name.Length + 1) : "";
                         break;
                     }
                 }
@@ -249,6 +250,20 @@ namespace PhoneStandIn
             return null;
         }
 
+        // The name of the field that the command text starts with: its text, or its text without
+        // the " *" or ":" of a label such as "Namn *"; null when it starts with neither.
+        private static string Named(string rest, Target field)
+        {
+            foreach (var name in new[] { field.Text, field.Text.TrimEnd(' ', '*', ':') })
+            {
+                if (name.Length > 0 && (rest.StartsWith(name + " ", StringComparison.OrdinalIgnoreCase) || string.Equals(rest, name, StringComparison.OrdinalIgnoreCase)))
+                {
+                    return name;
+                }
+            }
+            return null;
+        }
+
         private static string Toggle(Target target)
         {
             switch (target.Element)
@@ -272,19 +287,17 @@ namespace PhoneStandIn
             foreach (var target in _screen.Targets.Where(t => t.Element is Picker))
             {
                 var picker = (Picker)target.Element;
-                foreach (var name in new[] { target.Number.ToString(), target.Text })
+                var name = rest.StartsWith(target.Number + " ") ? target.Number.ToString() : Named(rest, target);
+                if (name != null && rest.Length > name.Length)
                 {
-                    if (name.Length > 0 && rest.StartsWith(name + " ", StringComparison.OrdinalIgnoreCase))
+                    var item = rest.Substring(name.Length + 1).Trim();
+                    var index = picker.Items.ToList().FindIndex(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase));
+                    if (index < 0)
                     {
-                        var item = rest.Substring(name.Length + 1).Trim();
-                        var index = picker.Items.ToList().FindIndex(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase));
-                        if (index < 0)
-                        {
-                            return $"{target.Text} has no \"{item}\"; it has: {string.Join(", ", picker.Items)}";
-                        }
-                        picker.SelectedIndex = index;
-                        return null;
+                        return $"{target.Text} has no \"{item}\"; it has: {string.Join(", ", picker.Items)}";
                     }
+                    picker.SelectedIndex = index;
+                    return null;
                 }
             }
             return "pick <picker number or title> <item>";
@@ -310,13 +323,9 @@ namespace PhoneStandIn
                 shell.FlyoutIsPresented = false;
                 return null;
             }
-            var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
-            if (popup != null)
+            if (PopupNavigation.Instance.PopupStack.Count > 0)
             {
-                if (!popup.SendBackButtonPressed())
-                {
-                    Watch(PopupNavigation.Instance.PopAsync(), "back");
-                }
+                Watch(PopupNavigation.Instance.PopAsync(), "back");
                 return null;
             }
             if (App.MainPage != null && !App.MainPage.SendBackButtonPressed())
@@ -333,6 +342,12 @@ namespace PhoneStandIn
             {
                 return "this app has no menu";
             }
+            if (FlyoutBehavior(shell) == Xamarin.Forms.FlyoutBehavior.Disabled)
+            {
+                var items = ((IShellController)shell).GenerateFlyoutGrouping().SelectMany(g => g)
+                    .Select(e => e is BaseShellItem item ? item.Title : (e as MenuItem)?.Text);
+                return "this page keeps the menu closed; it holds: " + string.Join(", ", items);
+            }
             shell.FlyoutIsPresented = true;
             if (rest.Length > 0)
             {
@@ -341,6 +356,20 @@ namespace PhoneStandIn
                 Find(rest, screen.Targets).Tap();
             }
             return null;
+        }
+
+        // The flyout behaviour set nearest the current page, as the Shell applies it.
+        private static FlyoutBehavior FlyoutBehavior(Shell shell)
+        {
+            var section = shell.CurrentItem?.CurrentItem;
+            foreach (var element in new BindableObject[] { shell.CurrentPage, section?.CurrentItem, section, shell.CurrentItem })
+            {
+                if (element != null && element.IsSet(Shell.FlyoutBehaviorProperty))
+                {
+                    return Shell.GetFlyoutBehavior(element);
+                }
+            }
+            return shell.FlyoutBehavior;
         }
 
         private string Go(string route)
@@ -449,12 +478,17 @@ namespace PhoneStandIn
             }
             else if (popup != null)
             {
-                screen.Line($"(popup over \"{ScreenText.Clean(page?.Title)}\")");
+                var under = ScreenText.Clean(page?.Title);
+                screen.Line("(popup over " + (under.Length > 0 ? under : (App.MainPage as Shell)?.CurrentState?.Location?.OriginalString) + ")");
                 screen.Page(popup);
+                if (popup.CloseWhenBackgroundIsClicked)
+                {
+                    screen.Line(ScreenText.Mark(screen.Add("outside", null, () => popup.SendBackgroundClick()), "(outside the popup)"));
+                }
             }
             else if (page != null)
             {
-                screen.Page(page);
+                screen.Page(page, (App.MainPage as Shell)?.CurrentState?.Location?.OriginalString);
                 if (App.MainPage is Shell current && current.CurrentItem != null && Shell.GetTabBarIsVisible(page))
                 {
                     var item = current.CurrentItem;

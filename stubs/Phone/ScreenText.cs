@@ -56,10 +56,11 @@ namespace PhoneStandIn
             return target;
         }
 
-        public void Page(Page page)
+        // The page under its title and, in a Shell, its location (the route "go" takes).
+        public void Page(Page page, string location = null)
         {
             var title = Clean(page.Title);
-            _lines.Add("# " + (title.Length > 0 ? title : "(no title)"));
+            _lines.Add("# " + (title.Length > 0 ? title : "(no title)") + (location != null ? "  (" + location + ")" : ""));
             var titleView = Shell.GetTitleView(page);
             if (titleView != null)
             {
@@ -97,16 +98,21 @@ namespace PhoneStandIn
             }
             if (element is View view && !(element is Button) && view.GestureRecognizers.Any(g => g is TapGestureRecognizer || g is ClickGestureRecognizer))
             {
-                // A tappable label, frame or layout: one line with its texts.
+                // A tappable label, image, frame or layout: one line with its texts, or, when it
+                // holds things tapped on their own, a line of its own above them.
                 var target = Add(null, null, () => TapGestures(view));
                 var inner = new List<string>();
+                var targetsBefore = Targets.Count;
                 WalkOwn(element, inner);
-                target.Text = string.Join(" | ", inner);
-                if (target.Text.Length == 0)
+                if (Targets.Count == targetsBefore && inner.Count > 0)
                 {
-                    target.Text = Name(view) ?? "(tappable)";
+                    target.Text = string.Join(" | ", inner);
+                    lines.Add(Mark(target, target.Text));
+                    return;
                 }
-                lines.Add(Mark(target, target.Text));
+                target.Text = Name(view) ?? (view is Image image && image.Source is FileImageSource file ? "image " + file.File : "tap area");
+                lines.Add(Mark(target, "(" + target.Text + ")"));
+                lines.AddRange(inner);
                 return;
             }
             WalkOwn(element, lines);
@@ -130,10 +136,10 @@ namespace PhoneStandIn
                     AddTappable(lines, Name(imageButton) ?? "(image button)", imageButton, ((IButtonController)imageButton).SendClicked);
                     return;
                 case Entry entry:
-                    AddField(lines, entry, entry.Placeholder, entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "•••" : entry.Text);
+                    AddInput(lines, entry, entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "•••" : entry.Text);
                     return;
                 case Editor editor:
-                    AddField(lines, editor, editor.Placeholder, editor.Text);
+                    AddInput(lines, editor, editor.Text);
                     return;
                 case Switch toggle:
                     AddField(lines, toggle, Name(toggle) ?? "switch", toggle.IsToggled ? "on" : "off");
@@ -300,6 +306,16 @@ namespace PhoneStandIn
             lines.Add(Mark(target, text + (element.IsEnabled ? "" : " (disabled)")));
         }
 
+        // An entry or editor, named by its label else its placeholder; an empty one shows its
+        // placeholder in brackets.
+        private void AddInput(List<string> lines, InputView input, string text)
+        {
+            var placeholder = Clean(input.Placeholder);
+            var name = Name(input) ?? placeholder;
+            var shown = string.IsNullOrEmpty(text) && placeholder.Length > 0 && name != placeholder ? "(" + placeholder + ")" : text;
+            AddField(lines, input, name, shown);
+        }
+
         // An entry, switch, picker, ...: "[n] name: value".
         private void AddField(List<string> lines, Element element, string name, string value)
         {
@@ -350,8 +366,8 @@ namespace PhoneStandIn
             return $"[{target.Number}] {text}";
         }
 
-        // One line of text, without the icon-font glyphs (private use characters) that a screen
-        // cannot show as text.
+        // One line of text; an icon-font glyph (a private use character) shows as its code, such
+        // as {f00c}.
         public static string Clean(string text)
         {
             if (string.IsNullOrEmpty(text))
@@ -363,6 +379,7 @@ namespace PhoneStandIn
             {
                 if (c >= '\uE000' && c <= '\uF8FF')
                 {
+                    clean.Append($" {{{(int)c:x4}}} ");
                     continue;
                 }
                 clean.Append(char.IsWhiteSpace(c) ? ' ' : c);
