@@ -33,11 +33,7 @@ namespace PhoneStandIn
             var platform = System.Environment.GetEnvironmentVariable("TELTEREX_PLATFORM");
             var ios = string.Equals(platform, "iOS", StringComparison.OrdinalIgnoreCase);
             _services = new PlatformServices(_loop, ios ? Device.iOS : Device.Android);
-            _loop.Crashed += e =>
-            {
-                Console.Error.WriteLine("[phone] the app crashed: " + e);
-                Note("the app crashed: " + e.GetBaseException().Message);
-            };
+            _loop.Crashed += Crash;
             Device.PlatformServices = _services;
             Device.Info = new PhoneDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
@@ -48,9 +44,7 @@ namespace PhoneStandIn
 
         public Application App { get; private set; }
 
-        // "android" or "ios", as the app's IPlatform names it.
-        public bool IsIos => _services.RuntimePlatform == Device.iOS;
-
+        // What escaped the app's code on its main thread; each would have crashed the app.
         public List<Exception> Crashes { get; } = new List<Exception>();
 
         // The screen as it is now, once the main thread is quiet.
@@ -61,7 +55,6 @@ namespace PhoneStandIn
         public static Phone Start(Action beforeApp, Func<Application> createApp)
         {
             var phone = new Phone();
-            phone._loop.Crashed += phone.Crashes.Add;
             phone._loop.Invoke(() =>
             {
                 beforeApp?.Invoke();
@@ -100,9 +93,14 @@ namespace PhoneStandIn
             {
                 said = verb == "wait" ? Wait(rest) : _loop.Invoke(() => Do(verb, rest));
             }
-            catch (Exception e)
+            catch (CommandException e)
             {
                 said = $"{verb}: {e.Message}";
+            }
+            catch (Exception e)
+            {
+                Crash(e);
+                said = null;
             }
             if (verb == "quit")
             {
@@ -189,16 +187,19 @@ namespace PhoneStandIn
             var targets = (among ?? _screen.Targets).ToList();
             if (what.Length == 0)
             {
-                throw new ArgumentException("say which: its number or its text");
+                throw new CommandException("say which: its number or its text");
             }
-            if (int.TryParse(what, out var number))
+            var target = int.TryParse(what, out var number)
+                ? targets.FirstOrDefault(t => t.Number == number) ?? throw new CommandException($"there is no [{number}] on the screen")
+                : targets.FirstOrDefault(t => string.Equals(t.Text, what, StringComparison.OrdinalIgnoreCase))
+                    ?? targets.FirstOrDefault(t => t.Text != null && t.Text.StartsWith(what, StringComparison.OrdinalIgnoreCase))
+                    ?? targets.FirstOrDefault(t => t.Text != null && t.Text.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0)
+                    ?? throw new CommandException($"there is no \"{what}\" on the screen");
+            if (target.Element is VisualElement element && !element.IsEnabled)
             {
-                return targets.FirstOrDefault(t => t.Number == number) ?? throw new ArgumentException($"there is no [{number}] on the screen");
+                throw new CommandException($"[{target.Number}] is disabled");
             }
-            return targets.FirstOrDefault(t => string.Equals(t.Text, what, StringComparison.OrdinalIgnoreCase))
-                ?? targets.FirstOrDefault(t => t.Text != null && t.Text.StartsWith(what, StringComparison.OrdinalIgnoreCase))
-                ?? targets.FirstOrDefault(t => t.Text != null && t.Text.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0)
-                ?? throw new ArgumentException($"there is no \"{what}\" on the screen");
+            return target;
         }
 
         // "type <what> <text>": <what> is a number or the field's text; the longest text that names
@@ -229,25 +230,35 @@ namespace PhoneStandIn
             }
             if (target == null)
             {
-                throw new ArgumentException("type <field number or name> <text>");
+                throw new CommandException("type <field number or name> <text>");
+            }
+            if (!((VisualElement)target.Element).IsEnabled)
+            {
+                throw new CommandException($"[{target.Number}] is disabled");
             }
             switch (target.Element)
             {
-                case Entry entry:
-                    entry.Text = text;
-                    ((IEntryController)entry).SendCompleted();
-                    break;
                 case InputView input:
                     input.Text = text;
                     break;
                 case DatePicker date:
-                    date.Date = DateTime.Parse(text, CultureInfo.InvariantCulture).Date;
+                    date.Date = When(text).Date;
                     break;
                 case TimePicker time:
-                    time.Time = DateTime.Parse(text, CultureInfo.InvariantCulture).TimeOfDay;
+                    time.Time = When(text).TimeOfDay;
                     break;
             }
             return null;
+        }
+
+        // A date such as 2024-05-01 or a time such as 14:30.
+        private static DateTime When(string text)
+        {
+            if (!DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out var when))
+            {
+                throw new CommandException($"\"{text}\" is not a date such as 2024-05-01 or a time such as 14:30");
+            }
+            return when;
         }
 
         // The name of the field that the command text starts with: its text, or its text without
@@ -396,6 +407,13 @@ namespace PhoneStandIn
         private void Watch(Task task, string what)
         {
             task.ContinueWith(t => Note($"{what}: {t.Exception.GetBaseException().Message}"), TaskContinuationOptions.OnlyOnFaulted);
+        }
+
+        private void Crash(Exception e)
+        {
+            Crashes.Add(e);
+            Console.Error.WriteLine("[phone] the app crashed: " + e);
+            Note("the app crashed: " + e.GetBaseException().Message);
         }
 
         private void Note(string note)
@@ -572,6 +590,14 @@ namespace PhoneStandIn
             {
                 screen.Show(controller.FlyoutFooter);
             }
+        }
+    }
+
+    // A command that cannot be done as typed (no such thing on the screen, ...).
+    public class CommandException : Exception
+    {
+        public CommandException(string message) : base(message)
+        {
         }
     }
 }

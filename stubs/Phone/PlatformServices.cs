@@ -2,7 +2,6 @@
 // (Forms.Init on Android or iOS) installs, here without renderers: the main thread is the
 // MainLoop, timers and the animation ticker run on it, and the theme is the phone's setting.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;

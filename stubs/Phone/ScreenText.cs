@@ -320,7 +320,8 @@ namespace PhoneStandIn
         private void AddField(List<string> lines, Element element, string name, string value)
         {
             var target = Add(Clean(name), element, null);
-            lines.Add(Mark(target, (target.Text.Length > 0 ? target.Text + ": " : "") + (value ?? "")));
+            var disabled = element is VisualElement visual && !visual.IsEnabled ? " (disabled)" : "";
+            lines.Add(Mark(target, (target.Text.Length > 0 ? target.Text + ": " : "") + value + disabled));
         }
 
         private static void TapGestures(View view)
