@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Identity.Client;
+using TelteRex.Helpers;
+using TelteRex.Models.Environment;
+using TelteRex.Services;
+using TelteRex.Services.Administration;
+using TelteRex.Services.Settings;
+using TelteRex.Services.Traveler;
+using TelteRex.Services.Trip;
+using TelteRex.Services.TripApi;
+using Xunit;
+
+namespace TelteRex.Tests
+{
+    /// <summary>
+    /// The trip server stand-in started in-process on a free loopback port, the active environment
+    /// pointed at it, and the app's services as its DI container makes them.
+    /// </summary>
+    public sealed class TripServerFixture : IDisposable
+    {
+        /// <summary>Administers traveller 1 (Anna) and sees traveller 2 (Olof).</summary>
+        public const string Admin = "maria.lind@example.com";
+        /// <summary>Only sees traveller 1.</summary>
+        public const string Viewer = "erik.berg@example.com";
+
+        private readonly WebApplication _server;
+        private readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "telterex-tests-" + Guid.NewGuid());
+
+        public TripServerFixture()
+        {
+            _server = TripServer.Program.Start("http://127.0.0.1:0");
+            var url = _server.Urls.First();
+            EnvironmentSettings.Instance.ActiveEnvironment.ApiEndPointAuthorization = url + "/api/v1/";
+            EnvironmentSettings.Instance.ActiveEnvironment.ApiEndPointNotification = url;
+
+            // As Platform/DependencyInjectionContainer registers them (singletons).
+            UserSettings = new LocalDeviceUserSettings();
+            var tripApiClient = new TripApiClient(new HttpClient(), UserSettings, new SerializerService());
+            TravelerService = new TravelerService(tripApiClient);
+            TripService = new TripService(tripApiClient);
+            AdministrationService = new AdministrationService();
+        }
+
+        public IUserSettings UserSettings { get; }
+        public ITravelerService TravelerService { get; }
+        public ITripService TripService { get; }
+        public IAdministrationService AdministrationService { get; }
+
+        /// <summary>
+        /// Signs in through the sign-in stand-in as App and LoginViewModel do, and stores the token
+        /// where the services read it.
+        /// </summary>
+        public async Task<string> SignInAsync(string email)
+        {
+            System.Environment.SetEnvironmentVariable("TELTEREX_DATA", _dataFolder);
+            System.Environment.SetEnvironmentVariable("TELTEREX_SIGNIN", email);
+            try
+            {
+                var msal = EnvironmentSettings.Instance.ActiveEnvironment.Msal;
+                var client = PublicClientApplicationBuilder.Create(msal.ClientId)
+                    .WithIosKeychainSecurityGroup(msal.IosKeychainSecurityGroup)
+                    .WithB2CAuthority(msal.AuthoritySignin)
+                    .WithRedirectUri($"msal{msal.ClientId}://auth")
+                    .Build();
+                var result = await client.AcquireTokenInteractive(msal.Scopes).WithPrompt(Prompt.ForceLogin).ExecuteAsync();
+                await UserSettings.ApiToken.Set(result.AccessToken);
+                await UserSettings.TokenExpires.Set(CommonHelper.GetExpireDate(result));
+                return result.AccessToken;
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("TELTEREX_SIGNIN", null);
+            }
+        }
+
+        public void Dispose()
+        {
+            _server.StopAsync().GetAwaiter().GetResult();
+            _server.DisposeAsync().AsTask().GetAwaiter().GetResult();
+            if (Directory.Exists(_dataFolder))
+            {
+                Directory.Delete(_dataFolder, true);
+            }
+        }
+    }
+
+    [CollectionDefinition("Trip server")]
+    public class TripServerCollection : ICollectionFixture<TripServerFixture>
+    {
+    }
+}
