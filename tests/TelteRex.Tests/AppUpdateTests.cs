@@ -10,6 +10,9 @@ namespace TelteRex.Tests
     [Collection("Trip server")]
     public class AppUpdateTests
     {
+        /// <summary>
+        /// Takes the fixture only so that the server runs and the environment points at it.
+        /// </summary>
         public AppUpdateTests(TripServerFixture app)
         {
         }

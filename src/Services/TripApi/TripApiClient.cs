@@ -106,10 +106,13 @@ namespace TelteRex.Services.TripApi
         /// </summary>
         private async Task<ErrorResponse> ErrorResponseOf(HttpResponseMessage response, string body)
         {
-            var (isDeserialized, error) = await _serializerService.TryDeserializeObject<ErrorResponse>(body, _serializerSettings);
-            if (isDeserialized && error?.ErrorMessage != null)
+            if (!string.IsNullOrEmpty(body))
             {
-                return error;
+                var (isDeserialized, error) = await _serializerService.TryDeserializeObject<ErrorResponse>(body, _serializerSettings);
+                if (isDeserialized && error?.ErrorMessage != null)
+                {
+                    return error;
+                }
             }
             return new ErrorResponse
             {
