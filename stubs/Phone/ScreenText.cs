@@ -3,7 +3,6 @@
 // element a finger could use (button, tappable label or frame, list row, entry, switch, ...) gets a
 // number, and the commands find it by that number or by its text. Runs on the main thread.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -90,7 +89,7 @@ namespace PhoneStandIn
             })));
         }
 
-        public void Walk(Element element, List<string> lines)
+        private void Walk(Element element, List<string> lines)
         {
             if (element is VisualElement visual && !visual.IsVisible)
             {
