@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using PhoneStandIn;
 using Xunit;
 
@@ -12,30 +10,25 @@ namespace TelteRex.Tests
     [Collection("Trip server")]
     public class AppStartTests
     {
+        private readonly TripServerFixture _server;
+
         public AppStartTests(TripServerFixture server)
         {
+            _server = server;
         }
 
         [Fact]
         public void AppStartsOnTheLoginPage()
         {
             // A device with no account stored, so no silent sign-in takes the app past the login page.
-            var data = System.Environment.GetEnvironmentVariable("TELTEREX_DATA");
-            System.Environment.SetEnvironmentVariable("TELTEREX_DATA", Path.Combine(Path.GetTempPath(), "telterex-tests-" + Guid.NewGuid()));
-            try
+            _server.NewDevice();
+            using (var phone = _server.StartApp())
             {
-                using (var phone = Phone.Start())
-                {
-                    var screen = phone.Screen;
+                var screen = phone.Screen;
 
-                    Assert.Contains("(//LoginPage)", screen);
-                    Assert.Contains("] Login", screen);
-                    Assert.Empty(phone.Crashes);
-                }
-            }
-            finally
-            {
-                System.Environment.SetEnvironmentVariable("TELTEREX_DATA", data);
+                Assert.Contains("(//LoginPage)", screen);
+                Assert.Contains("] Login", screen);
+                Assert.Empty(phone.Crashes);
             }
         }
     }

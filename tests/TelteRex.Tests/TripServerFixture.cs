@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Identity.Client;
+using PhoneStandIn;
 using TelteRex.Helpers;
 using TelteRex.Models.Environment;
 using TelteRex.Services.Administration;
@@ -33,8 +34,11 @@ namespace TelteRex.Tests
         {
             _server = TripServer.Program.Start("http://127.0.0.1:0");
             var url = _server.Urls.First();
-            EnvironmentSettings.Instance.ActiveEnvironment.ApiEndPointAuthorization = url + "/api/v1/";
-            EnvironmentSettings.Instance.ActiveEnvironment.ApiEndPointNotification = url;
+            foreach (var environment in EnvironmentSettings.Instance.Environments)
+            {
+                environment.ApiEndPointAuthorization = url + "/api/v1/";
+                environment.ApiEndPointNotification = url;
+            }
 
             // The services as the app's own container makes them.
             var services = TelteRex.Platform.Startup.Init();
@@ -74,6 +78,24 @@ namespace TelteRex.Tests
             {
                 System.Environment.SetEnvironmentVariable("TELTEREX_SIGNIN", null);
             }
+        }
+
+        /// <summary>
+        /// A new phone: empty device storage, so no account is stored yet.
+        /// </summary>
+        public void NewDevice()
+        {
+            System.Environment.SetEnvironmentVariable("TELTEREX_DATA", Path.Combine(Path.GetTempPath(), "telterex-tests-" + Guid.NewGuid()));
+        }
+
+        /// <summary>
+        /// Starts the app on the current device as the phone stand-in does; its sign-in page signs
+        /// in signIn (null: the user closes the page).
+        /// </summary>
+        public Phone StartApp(string signIn = null)
+        {
+            System.Environment.SetEnvironmentVariable("TELTEREX_SIGNIN", signIn);
+            return Phone.Start();
         }
 
         public void Dispose()
