@@ -4,6 +4,7 @@
 // number, and the commands find it by that number or by its text. Runs on the main thread.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -168,6 +169,9 @@ namespace PhoneStandIn
                 case ItemsView items:
                     ItemRows(items, lines);
                     return;
+                case Xamarin.Forms.Maps.Map map:
+                    MapLines(map, lines);
+                    return;
             }
             foreach (var child in element.LogicalChildren.ToList())
             {
@@ -257,6 +261,27 @@ namespace PhoneStandIn
                 var isSelected = selectable != null && (Equals(selectable.SelectedItem, item) || selectable.SelectedItems.Contains(item));
                 RowOfView(lines, view, tap, isSelected);
             }
+        }
+
+        // A map as its pins (label, address, position) and the region it shows, as the map draws no
+        // tiles here.
+        private static void MapLines(Xamarin.Forms.Maps.Map map, List<string> lines)
+        {
+            foreach (var pin in map.Pins.ToList())
+            {
+                var texts = new[] { Clean(pin.Label), Clean(pin.Address) }.Where(t => t.Length > 0);
+                lines.Add("pin: " + string.Join(" | ", texts) + " @ " + Degrees(pin.Position));
+            }
+            var region = map.VisibleRegion;
+            if (region != null)
+            {
+                lines.Add("map: centre " + Degrees(region.Center) + ", radius " + (region.Radius.Meters / 1000).ToString("0.##", CultureInfo.InvariantCulture) + " km");
+            }
+        }
+
+        private static string Degrees(Xamarin.Forms.Maps.Position position)
+        {
+            return position.Latitude.ToString("0.0000", CultureInfo.InvariantCulture) + ", " + position.Longitude.ToString("0.0000", CultureInfo.InvariantCulture);
         }
 
         private void Row(List<string> lines, Cell cell, Action tap, bool selected)
