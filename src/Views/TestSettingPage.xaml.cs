@@ -26,7 +26,7 @@ namespace TelteRex.Views
         /// Exceptions from loading or deserializing are swallowed, leaving the view model
         /// unchanged.
         /// </summary>
-        public async void OnAppearing()
+        protected override async void OnAppearing()
         {
             try
             {
