@@ -9,6 +9,7 @@ using TelteRex.Services.Settings;
 using TelteRex.Services;
 using TelteRex.Platform;
 using TelteRex.Views;
+using TelteRex.Data;
 
 namespace TelteRex.ViewModels
 {
@@ -144,6 +145,12 @@ namespace TelteRex.ViewModels
                         var expireDate = CommonHelper.GetExpireDate(result);
 
                         await _userService.TokenExpires.Set(expireDate);
+
+                        // The sign-in also keeps the token and its expiry in storage and for
+                        // the admin calls; they get the renewed ones too.
+                        await TempStorage.StoreAccessToken(result.AccessToken);
+                        await Storage.StoreData("tokenexpire", expireDate);
+                        TelteRex.Platform.AppContext.Instance.MyGlobalTripsViewModel.CurrentAccessToken = result.AccessToken;
                     }
                 }
                 catch (Exception ex)
