@@ -17,6 +17,7 @@ namespace PhoneStandIn
         private bool _stopped;
         private bool _running;
         private int _runs;
+        private int _operations;
         private DateTime _lastRun = DateTime.UtcNow;
 
         public MainLoop()
@@ -42,6 +43,10 @@ namespace PhoneStandIn
                 }
             }
         }
+
+        // The async void methods (event handlers, commands, OnAppearing) begun on the main thread
+        // that have not finished yet: the app is still at work on what the user did.
+        public int Operations => Volatile.Read(ref _operations);
 
         public void Post(Action action)
         {
@@ -217,6 +222,16 @@ namespace PhoneStandIn
             public override void Send(SendOrPostCallback callback, object state)
             {
                 _loop.Invoke(() => callback(state));
+            }
+
+            public override void OperationStarted()
+            {
+                Interlocked.Increment(ref _loop._operations);
+            }
+
+            public override void OperationCompleted()
+            {
+                Interlocked.Decrement(ref _loop._operations);
             }
 
             public override SynchronizationContext CreateCopy()

@@ -441,7 +441,7 @@ namespace PhoneStandIn
             for (var round = 0; round < 5; round++)
             {
                 _loop.WaitIdle(Settle, end - DateTime.UtcNow);
-                while (UserDialogs.Instance.LoadingText != null && DateTime.UtcNow < end)
+                while ((UserDialogs.Instance.LoadingText != null || Working()) && DateTime.UtcNow < end)
                 {
                     Thread.Sleep(50);
                     _loop.WaitIdle(Settle, end - DateTime.UtcNow);
@@ -455,6 +455,16 @@ namespace PhoneStandIn
                 }
             }
             return _screen.Text;
+        }
+
+        // The app is still at work on a start, a tap or a page, unless it waits for the user to
+        // answer an alert.
+        private bool Working()
+        {
+            lock (_dialogs)
+            {
+                return _loop.Operations > 0 && _dialogs.Count == 0;
+            }
         }
 
         private ScreenText Draw()
