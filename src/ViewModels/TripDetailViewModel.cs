@@ -31,8 +31,8 @@ namespace TelteRex.ViewModels
     /// Shell navigation fills TripId and TravelerId from the query string; TripId's setter starts
     /// loading, so TravelerId must already be set or nothing loads.
     /// </summary>
-    [QueryProperty(nameof(TripId), "TripId")]
     [QueryProperty(nameof(TravelerId), "TravelerId")]
+    [QueryProperty(nameof(TripId), "TripId")]
     public class TripDetailViewModel : BaseViewModel
     {
         private readonly ITripService _tripService;
