@@ -81,6 +81,20 @@ namespace TelteRex.Views.Popups
             base.OnAppearing();
         }
 
+        void OnDateSelected(object sender, DateChangedEventArgs args)
+        {
+            // Both date pickers share this handler, and the sender tells which filter bound to
+            // set.
+            if ((DatePicker)sender == endDatePicker)
+            {
+                _viewModel.EndDateFilter = args.NewDate;
+            }
+            else
+            {
+                _viewModel.StartDateFilter = args.NewDate;
+            }
+        }
+
         void OnSwitchToggled(object sender, ToggledEventArgs args)
         {
             Recalculate();
