@@ -1156,7 +1156,7 @@ namespace TelteRex.ViewModels
             {
                 AddressListFilter.Add(adr.Address);
             }
-            else if (AddressListFilter.Contains(adr.Address))
+            else if (!adr.IsChecked && AddressListFilter.Contains(adr.Address))
             {
                 AddressListFilter.Remove(adr.Address);
             }
