@@ -1166,8 +1166,8 @@ namespace TelteRex.ViewModels
             var week = ISOWeek.GetWeekOfYear(DateTime.Now);
         }
         /// <summary>
-        /// Both branches pass the new theme name to the trip palette. The visible list is then
-        /// rebuilt off the UI thread so the items are recreated with the new colours.
+        /// Both branches pass the new theme name to the trip palette. The trips are then recoloured
+        /// and both lists rebuilt off the UI thread so the items are recreated with the new colours.
         /// </summary>
         private void Current_RequestedThemeChanged(object sender, AppThemeChangedEventArgs e)
         {
@@ -1182,7 +1182,11 @@ namespace TelteRex.ViewModels
 
             Task.Run(async () =>
             {
+                // The colours were set on each trip when it loaded, so they are set again first.
+                trips.ForEach(t => TripHelper.SetTrip(t, t.traveler));
+                oldTrips.ForEach(t => TripHelper.SetTrip(t, t.traveler));
                 await SetFilteredTrips(trips);
+                await SetFilteredOldTrips(oldTrips);
             });
 
           }
