@@ -16,7 +16,7 @@ namespace PhoneStandIn
 {
     public partial class Phone : IDisposable
     {
-        public const string Commands = "show | tap <what> | type <what> <text> | toggle <what> | pick <what> <item> | back | menu [<item>] | go <route> | push [silent] <message> | sleep | resume | theme light|dark | wait <seconds> | quit";
+        public const string Commands = "show | tap <what> | type <what> <text> | toggle <what> | pick <what> <item> | back | menu [<item>] | go <route> | push [silent] <message> | pull | sleep | resume | theme light|dark | wait <seconds> | quit";
 
         // How long the main thread must stay quiet before the screen is read, and the longest wait.
         public static TimeSpan Settle { get; set; } = TimeSpan.FromMilliseconds(300);
@@ -161,6 +161,8 @@ namespace PhoneStandIn
                     var silent = rest.StartsWith("silent ", StringComparison.OrdinalIgnoreCase);
                     MessagingCenter.Send<object, string>(App, silent ? "SilentNotificationReceived" : "NotificationReceived", silent ? rest.Substring(7).Trim() : rest);
                     return null;
+                case "pull":
+                    return Pull();
                 case "sleep":
                     App.SendSleep();
                     return null;
@@ -275,15 +277,16 @@ namespace PhoneStandIn
             return null;
         }
 
+        // A finger flips it as a renderer does (SetValueFromRenderer), which keeps a one-way binding.
         private static string Toggle(Target target)
         {
             switch (target.Element)
             {
                 case Switch toggle:
-                    toggle.IsToggled = !toggle.IsToggled;
+                    ((IElementController)toggle).SetValueFromRenderer(Switch.IsToggledProperty, !toggle.IsToggled);
                     return null;
                 case CheckBox checkBox:
-                    checkBox.IsChecked = !checkBox.IsChecked;
+                    ((IElementController)checkBox).SetValueFromRenderer(CheckBox.IsCheckedProperty, !checkBox.IsChecked);
                     return null;
                 case SwitchCell cell:
                     cell.On = !cell.On;
@@ -344,6 +347,26 @@ namespace PhoneStandIn
                 return "nothing to go back to";
             }
             return null;
+        }
+
+        // "pull": the finger pulls the page's list down, and the list refreshes as its renderer
+        // makes it do.
+        private string Pull()
+        {
+            var list = Lists(CurrentPage(App.MainPage)).FirstOrDefault(l => l.IsVisible && l.IsEnabled && l.IsPullToRefreshEnabled);
+            if (list == null)
+            {
+                return "there is no list here that refreshes when pulled";
+            }
+            ((IListViewController)list).SendRefreshing();
+            return null;
+        }
+
+        private static IEnumerable<ListView> Lists(Element element)
+        {
+            return element == null ? Enumerable.Empty<ListView>()
+                : element is ListView list ? new[] { list }
+                : element.LogicalChildren.SelectMany(Lists);
         }
 
         // "menu" opens the Shell's flyout; "menu <item>" also taps that item in it.

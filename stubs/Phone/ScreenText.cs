@@ -65,11 +65,13 @@ namespace PhoneStandIn
             {
                 Show(titleView);
             }
-            var toolbar = page.ToolbarItems.Where(t => !string.IsNullOrEmpty(t.Text)).ToList();
+            // A toolbar item shows its text, else its icon font glyph (such as {f0b0}).
+            var toolbar = page.ToolbarItems.Select(t => (item: t, text: Clean(t.Text).Length > 0 ? Clean(t.Text) : Clean((t.IconImageSource as FontImageSource)?.Glyph)))
+                .Where(t => t.text.Length > 0).ToList();
             if (toolbar.Count > 0)
             {
                 _lines.Add("toolbar: " + string.Join("  ", toolbar.Select(t =>
-                    Mark(Add(t.Text, null, ((IMenuItemController)t).Activate), t.Text))));
+                    Mark(Add(t.text, null, ((IMenuItemController)t.item).Activate), t.text))));
             }
             Show(page);
         }
