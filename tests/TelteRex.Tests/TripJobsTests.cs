@@ -42,6 +42,17 @@ namespace TelteRex.Tests
             return phone;
         }
 
+        // "Ja!" cancels or rebooks off the main thread, so the list comes back after the server has
+        // answered: the user looks again until it shows.
+        private static string ShowUntil(Phone phone, string screen, Func<string, bool> shows)
+        {
+            for (var i = 0; i < 20 && !shows(screen); i++)
+            {
+                screen = phone.Run("wait 0.2");
+            }
+            return screen;
+        }
+
         private static string Row(string screen, string text)
         {
             return screen.Split('\n').FirstOrDefault(l => l.Contains(text));
@@ -232,15 +243,15 @@ namespace TelteRex.Tests
             {
                 phone.Run("tap Storgatan 3");
                 var asked = phone.Run("toggle Avboka resan");
-                var listAfterCancel = phone.Run("tap Ja!");
+                var listAfterCancel = ShowUntil(phone, phone.Run("tap Ja!"), s => s.Contains("  (//MyTripsPage)\n") && Row(s, "Storgatan 3").Contains("Avbokad"));
                 var cancelled = await _server.TripService.GetTripAsync(108);
                 phone.Run("tap Storgatan 3");
                 var askedAgain = phone.Run("toggle Avboka resan");
-                var listAfterRebook = phone.Run("tap Ja!");
+                var listAfterRebook = ShowUntil(phone, phone.Run("tap Ja!"), s => s.Contains("  (//MyTripsPage)\n") && Row(s, "Storgatan 3").Contains("| Bokad |"));
                 var rebooked = await _server.TripService.GetTripAsync(108);
 
                 Assert.Contains("Är du helt säker på att du vill avboka?", asked);
-                Assert.Contains("(//MyTripsPage)", listAfterCancel);
+                Assert.Contains("  (//MyTripsPage)\n", listAfterCancel);
                 Assert.Contains("Avbokad", Row(listAfterCancel, "Storgatan 3"));
                 Assert.True(cancelled.isCancelled);
                 Assert.Contains("boka på resan igen?", askedAgain);
@@ -258,7 +269,7 @@ namespace TelteRex.Tests
             {
                 phone.Run("tap Storgatan 3");
                 phone.Run("toggle Avboka resan");
-                var screen = phone.Run("tap Ja!");
+                var screen = ShowUntil(phone, phone.Run("tap Ja!"), s => s.Contains("(popup over //MyTripsPage)"));
                 var after = phone.Run("tap Ok");
 
                 Assert.Contains("Något har gått fel", screen);
