@@ -679,6 +679,8 @@ namespace TelteRex.ViewModels
                     await TempStorage.GetAccessToken();
                     var trip1 = await _tripService.GetTripAsync(Int32.Parse(tripId));
                     trip1.isBooked = !trip1.isCancelled;
+                    // The state flags are read below for the header colour and the rebook window.
+                    trip1.SetState();
                     trip1.friendlyDate = trip1.time.ToString("dd MMMM, yyyy");
                     trip1.pickupTime = trip1.pickupDateTime.Hour.ToString("00") + ":" + trip1.pickupDateTime.Minute.ToString("00");
                     trip1.dropoffTime = trip1.dropOffDateTime.Hour.ToString("00") + ":" + trip1.dropOffDateTime.Minute.ToString("00");
