@@ -421,6 +421,13 @@ namespace TelteRex.Tests
                 Assert.Contains("Resan kan inte längre ändras", started);
                 phone.Run("back");
 
+                // A cancelled trip three days ahead: in the cancel colour, and it may be rebooked.
+                var cancelled = phone.Run("tap Odengatan 60");
+                Assert.Contains("Avboka resan: on\n", cancelled);
+                Assert.DoesNotContain("Resan kan inte längre ändras", cancelled);
+                Assert.Equal(Color.FromHex("#F7DEE4"), OnMain(() => ((StackLayout)((ScrollView)((ContentPage)Shell.Current.CurrentPage).Content).Content).Children[0].BackgroundColor));
+                phone.Run("back");
+
                 // After the map and back the switch asks again, and Avbryt puts it back.
                 phone.Run("tap Bil på väg");
                 Assert.Contains("(//MyTripsPage/TripDetailPage/MapPage)", phone.Run("tap Visa karta"));
