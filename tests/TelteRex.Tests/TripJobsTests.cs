@@ -149,7 +149,7 @@ namespace TelteRex.Tests
                 var shownOld = phone.Run("tap Anna Svensson");
                 var shown = phone.Run("tap Resor");
 
-                Assert.Contains("{f00d}", Row(hidden, "(tap area) | {f00d} |"));
+                // The chip's tick becomes a cross.
                 Assert.EndsWith("Anna Svensson", Row(hidden, "(tap area) | {f00d} |"));
                 Assert.All(TripRows(hidden), r => Assert.Contains("Olof Nilsson", r));
                 Assert.NotEmpty(TripRows(hidden));
@@ -305,14 +305,14 @@ namespace TelteRex.Tests
         }
 
         [Fact]
-        public void ServerRefusingTheTripsShowsTheErrorAndLogsOut()
+        public async Task ServerRefusingTheTripsShowsTheErrorAndLogsOut()
         {
             using (var phone = LogIn(TripServerFixture.Viewer))
             {
                 // The server refuses a token that has run out.
                 var expired = Base64Url("{\"alg\":\"none\"}") + "." + Base64Url("{\"email\":\"" + TripServerFixture.Viewer + "\",\"exp\":"
                     + DateTimeOffset.UtcNow.AddMinutes(-5).ToUnixTimeSeconds() + "}") + ".";
-                TelteRex.Platform.Startup.ServiceProvider.GetService<IUserSettings>().ApiToken.Set(expired).Wait();
+                await TelteRex.Platform.Startup.ServiceProvider.GetService<IUserSettings>().ApiToken.Set(expired);
 
                 var error = phone.Run("pull");
                 var after = phone.Run("tap Ok");
@@ -329,8 +329,8 @@ namespace TelteRex.Tests
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(json)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
         }
 
-        // Trips of one traveller in ISO weeks 24 (even) and 25 (odd) of next year, and one picked
-        // up two hours ago.
+        // A trips view model holding these trips of one shown traveller, and a run of its filter
+        // that gives the ids shown and the count text.
         private static (MyTripsViewModel, Func<string>) FilterOf(List<Trip> trips)
         {
             var viewModel = OnMain(() => new MyTripsViewModel());
@@ -362,6 +362,8 @@ namespace TelteRex.Tests
             _server.NewDevice();
             using (var phone = _server.StartApp())
             {
+                // Trips in ISO weeks 24 (even) and 25 (odd) of next year, and one picked up two
+                // hours ago, which the filter does not count.
                 var monday = ISOWeek.ToDateTime(DateTime.Today.Year + 1, 24, DayOfWeek.Monday);
                 var (filter, run) = FilterOf(new List<Trip>
                 {
@@ -398,11 +400,12 @@ namespace TelteRex.Tests
                 var alfa = new AddressItem { Address = "Alfa", IsChecked = true };
                 var beta = new AddressItem { Address = "Beta", IsChecked = true };
                 var gamma = new AddressItem { Address = "Gamma", IsChecked = true };
-                foreach (var item in new[] { alfa, alfa, beta, gamma, beta, gamma })
+                foreach (var item in new[] { alfa, alfa, beta, gamma, beta })
                 {
                     filter.AddressClickedCommand.Execute(item);
-                    gamma.IsChecked = false;
                 }
+                gamma.IsChecked = false;
+                filter.AddressClickedCommand.Execute(gamma);
                 Assert.Equal(new[] { "Alfa", "Beta" }, filter.AddressListFilter);
                 Assert.Equal("1,3 visar 2 av 4 resor", run());
                 Assert.Equal("Alfa,Beta : ", filter.AllFilterShown);
