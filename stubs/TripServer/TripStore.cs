@@ -294,13 +294,15 @@ public class TripStore
     public List<Permission> Permissions => _seed.Permissions;
 
     /// <summary>
-    /// The user signed in with this e-mail (any case); the first sign-in records the object id.
+    /// The user signed in with this e-mail (any case); the first sign-in records the object id,
+    /// which finds the user after their e-mail has changed.
     /// </summary>
     public User UserByEmail(string email, string objectId)
     {
         lock (_lock)
         {
-            var user = _seed.Users.FirstOrDefault(u => string.Equals(u.SignInEmail, email, StringComparison.OrdinalIgnoreCase));
+            var user = _seed.Users.FirstOrDefault(u => objectId != null && u.ObjectIdentifier == objectId)
+                ?? _seed.Users.FirstOrDefault(u => string.Equals(u.SignInEmail, email, StringComparison.OrdinalIgnoreCase));
             if (user != null && user.ObjectIdentifier == null)
             {
                 user.ObjectIdentifier = objectId;
@@ -410,13 +412,14 @@ public class TripStore
     }
 
     /// <summary>
-    /// The users with this e-mail (none or one), for one who administers some organization.
+    /// The users with this e-mail (none or one), for one who administers some organization or
+    /// asks for their own.
     /// </summary>
     public List<object> UsersByEmail(User user, string email)
     {
         lock (_lock)
         {
-            if (!user.Permissions.Values.Any(ids => ids.Contains(Administer)))
+            if (!string.Equals(user.SignInEmail, email, StringComparison.OrdinalIgnoreCase) && !user.Permissions.Values.Any(ids => ids.Contains(Administer)))
             {
                 throw Forbidden();
             }
