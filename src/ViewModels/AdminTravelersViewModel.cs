@@ -309,7 +309,8 @@ namespace TelteRex.ViewModels
         }
 
         /// <summary>
-        /// Saves the user's name and e-mail; backRoute null stays on the page and says so.
+        /// Saves the user's name and e-mail; backRoute null (the signed-in user on "Min sida") stays
+        /// on the page and says so, and the saved e-mail is the one looked up next time.
         /// </summary>
         private async Task SaveEditedUser(UserViewModel user, string backRoute)
         {
@@ -322,6 +323,7 @@ namespace TelteRex.ViewModels
                 }
                 else
                 {
+                    _loggedInUser = user;
                     await Application.Current.MainPage.DisplayAlert("Info", "sparat", "ok");
                 }
             }
