@@ -347,6 +347,11 @@ namespace PhoneStandIn
             {
                 return Clean(name);
             }
+            // In a grid, the label on the same row names it (a switch in one column, its label in the next).
+            if (element.Parent is Grid grid && grid.Children.OfType<Label>().FirstOrDefault(l => l.IsVisible && Grid.GetRow(l) == Grid.GetRow(element) && Clean(l.Text).Length > 0) is Label rowLabel)
+            {
+                return Clean(rowLabel.Text);
+            }
             if (element.Parent is Layout<View> layout)
             {
                 var index = layout.Children.IndexOf((View)element);
