@@ -31,8 +31,8 @@ namespace TelteRex.ViewModels
     /// Shell navigation fills TripId and TravelerId from the query string; TripId's setter starts
     /// loading, so TravelerId must already be set or nothing loads.
     /// </summary>
-    [QueryProperty(nameof(TripId), "TripId")]
     [QueryProperty(nameof(TravelerId), "TravelerId")]
+    [QueryProperty(nameof(TripId), "TripId")]
     public class TripDetailViewModel : BaseViewModel
     {
         private readonly ITripService _tripService;
@@ -679,6 +679,8 @@ namespace TelteRex.ViewModels
                     await TempStorage.GetAccessToken();
                     var trip1 = await _tripService.GetTripAsync(Int32.Parse(tripId));
                     trip1.isBooked = !trip1.isCancelled;
+                    // The state flags are read below for the header colour and the rebook window.
+                    trip1.SetState();
                     trip1.friendlyDate = trip1.time.ToString("dd MMMM, yyyy");
                     trip1.pickupTime = trip1.pickupDateTime.Hour.ToString("00") + ":" + trip1.pickupDateTime.Minute.ToString("00");
                     trip1.dropoffTime = trip1.dropOffDateTime.Hour.ToString("00") + ":" + trip1.dropOffDateTime.Minute.ToString("00");
