@@ -3,6 +3,7 @@ using TelteRex.Services.SignalR;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace TelteRex.ViewModels
@@ -19,7 +20,29 @@ namespace TelteRex.ViewModels
         {
             Cars = new Dictionary<string, List<PositionEventArgs>>();
 
-         
+            StartCommand = new Command(async () => await Start());
+        }
+
+        // The map page's back button.
+        public ICommand GoBackCommand
+        {
+            get { return new Command(async () => await Shell.Current.GoToAsync("..")); }
+        }
+
+        // The test page's button: starts the hub and tells in MessageText whether it runs.
+        public ICommand StartCommand { get; }
+
+        string messageText;
+        public string MessageText
+        {
+            get { return messageText; }
+            set { SetProperty(ref messageText, value); }
+        }
+
+        private async Task Start()
+        {
+            await UpdatePositions();
+            MessageText = await positionService.CheckIfServiceIsRunning() ? "SignalR är ansluten" : "SignalR kunde inte ansluta";
         }
 
        

@@ -27,6 +27,8 @@ namespace TelteRex.Views
         public MapPage()
         {
             InitializeComponent();
+            // The back button binds GoBackCommand of the live-position view model.
+            BindingContext = AppContext.Instance.signalRViewModel;
             Task.Delay(2000);
             UpdateMap();
         }
