@@ -90,7 +90,8 @@ namespace TelteRex.Views
 				car.PlaceName ="Bil";
 				car.Address = trip.pickup.street + ", " + trip.pickup.city;				
 				Location locactionPickupCar = new Location();
-				Xamarin.Essentials.Location locationPickupCar = (await Geocoding.GetLocationsAsync(trip.pickup.street + "," + trip.pickup.city))?.FirstOrDefault();
+				Xamarin.Essentials.Location locationPickupCar = (await Geocoding.GetLocationsAsync(trip.pickup.street + "," + trip.pickup.city))?.FirstOrDefault()
+					?? new Xamarin.Essentials.Location(trip.pickup.latitude, trip.pickup.longitude);
 				locactionPickupCar.lat = (float)locationPickupCar.Latitude;
 				locactionPickupCar.lng = (float)locationPickupCar.Longitude;
 				car.Location = locactionPickupCar;
@@ -105,7 +106,8 @@ namespace TelteRex.Views
 				pickup.PlaceName = trip.pickup.description;
 				pickup.Address = trip.pickup.street + ", " + trip.pickup.city;
 				Location locactionPickup = new Location();
-				Xamarin.Essentials.Location location = (await Geocoding.GetLocationsAsync(trip.pickup.street + "," + trip.pickup.city))?.FirstOrDefault();
+				Xamarin.Essentials.Location location = (await Geocoding.GetLocationsAsync(trip.pickup.street + "," + trip.pickup.city))?.FirstOrDefault()
+					?? new Xamarin.Essentials.Location(trip.pickup.latitude, trip.pickup.longitude);
 				locactionPickup.lat = (float)location.Latitude;
 				locactionPickup.lng = (float)location.Longitude;
 				pickup.Location = locactionPickup;
@@ -117,7 +119,8 @@ namespace TelteRex.Views
 				dropoff.PlaceName = trip.dropOff.description;
 				dropoff.Address = trip.dropOff.street + ", " + trip.dropOff.city;
 				Location locationDropoff = new Location();
-				Xamarin.Essentials.Location locationDropoff_ = (await Geocoding.GetLocationsAsync(trip.dropOff.street + "," + trip.dropOff.city))?.FirstOrDefault();
+				Xamarin.Essentials.Location locationDropoff_ = (await Geocoding.GetLocationsAsync(trip.dropOff.street + "," + trip.dropOff.city))?.FirstOrDefault()
+					?? new Xamarin.Essentials.Location(trip.dropOff.latitude, trip.dropOff.longitude);
 				locationDropoff.lat = (float)locationDropoff_.Latitude;
 				locationDropoff.lng = (float)locationDropoff_.Longitude;
 				dropoff.Location = locationDropoff;
