@@ -46,10 +46,12 @@ namespace TelteRex.Views
 
         async void OnGenericMessageReceived(object sender, string msg)
         {
+            Device.BeginInvokeOnMainThread(() => lblMsg.Text = msg);
         }
 
         async void OnMessageReceived(object sender, string msg)
         {
+            Device.BeginInvokeOnMainThread(() => lblMsg.Text = msg);
         }
 
         protected override void OnDisappearing()
