@@ -43,6 +43,23 @@ public static class Program
         var app = builder.Build();
         MapApi(app.MapGroup("/api/v1"));
 
+        // The hub refuses a connection without a signed-in user already when it starts (negotiate).
+        app.Use(async (http, next) =>
+        {
+            if (http.Request.Path.StartsWithSegments("/api/negotiate"))
+            {
+                try
+                {
+                    SignedIn(http, http.RequestServices.GetRequiredService<TripStore>());
+                }
+                catch (ApiError e)
+                {
+                    http.Response.StatusCode = e.Status;
+                    return;
+                }
+            }
+            await next();
+        });
         app.MapHub<VehicleHub>("/api");
         app.MapPost("/api/vehicles/{id}/position", async (string id, VehiclePosition body, TripStore store, IHubContext<VehicleHub> hub) =>
         {
