@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Essentials AppInfo: the app's name and version as the phone reports them.
 // The name comes from TELTEREX_APP_NAME (default "VeldeBex"; a name containing "Test" marks a test
-// build), the versions from the loaded TelteRex assembly.
+// build), the versions from the loaded TelteRex assembly, or the version from TELTEREX_APP_VERSION
+// (such as "2.0.0") when it is set.
 using System;
 using System.IO;
 using System.Linq;
@@ -13,6 +14,7 @@ namespace Xamarin.Essentials
         private const string AppNameVariable = "TELTEREX_APP_NAME";
         private const string DefaultAppName = "VeldeBex";
         private const string AppAssemblyName = "TelteRex";
+        private const string AppVersionVariable = "TELTEREX_APP_VERSION";
 
         public static string Name
         {
@@ -23,13 +25,18 @@ namespace Xamarin.Essentials
             }
         }
 
-        // The TelteRex assembly version as "major.minor.build".
+        // The TelteRex assembly version as "major.minor.build", or TELTEREX_APP_VERSION.
         public static string VersionString => Version.ToString();
 
         public static Version Version
         {
             get
             {
+                var installed = Environment.GetEnvironmentVariable(AppVersionVariable);
+                if (!string.IsNullOrEmpty(installed))
+                {
+                    return System.Version.Parse(installed);
+                }
                 var version = AppAssemblyVersion();
                 return new Version(version.Major, version.Minor, Math.Max(version.Build, 0));
             }
