@@ -57,6 +57,12 @@ namespace PhoneStandIn
             var phone = new Phone();
             phone._loop.Invoke(() =>
             {
+                // A new start of the app shows no popup of an earlier run (the popup stack is
+                // static and would outlive an app created earlier in the same process).
+                while (PopupNavigation.Instance.PopupStack.Count > 0)
+                {
+                    PopupNavigation.Instance.PopAsync(false);
+                }
                 beforeApp?.Invoke();
                 var app = createApp();
                 phone.App = app;
