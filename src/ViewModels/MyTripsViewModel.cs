@@ -122,6 +122,9 @@ namespace TelteRex.ViewModels
 
             FilteredTrips = new RangeEnabledObservableCollection<Trip>();
             FilteredOldTrips = new RangeEnabledObservableCollection<Trip>();
+            // The tabbed trips page's views bind Trips and OldTrips: they show the same lists.
+            Trips = FilteredTrips;
+            OldTrips = FilteredOldTrips;
             trips = new List<Trip>(); ;        // All trips
             oldTrips = new List<Trip>();     // All old trips
             // The trip service is taken from the platform's service provider. If it is not

@@ -2,6 +2,7 @@ using TelteRex.Models;
 using TelteRex.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Trip = TelteRex.Models.Trips.Trip;
 
 namespace TelteRex.Views
 {

@@ -9,6 +9,7 @@ using TelteRex.Models.Notifications;
 using TelteRex.Views.Notifications;
 using static TelteRex.Platform.AppInterfaces.MobileInterfaces;
 using AppContext = TelteRex.Platform.AppContext;
+using Trip = TelteRex.Models.Trips.Trip;
 
 namespace TelteRex.Views
 {
@@ -85,6 +86,7 @@ namespace TelteRex.Views
                     case 1:
                         {
                             AppContext.Instance.MyGlobalTripsViewModel.TabViewTitle = "Avslutade";
+                            AppContext.Instance.MyGlobalTripsViewModel.OnOldTripsAppearing();
 
                           
 

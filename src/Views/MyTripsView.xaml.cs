@@ -3,6 +3,7 @@ using TelteRex.Services;
 using TelteRex.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Trip = TelteRex.Models.Trips.Trip;
 
 namespace TelteRex.Views
 {

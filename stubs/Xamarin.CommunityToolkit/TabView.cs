@@ -1,8 +1,8 @@
 // Stand-in for Xamarin.CommunityToolkit TabView: a strip of tabs (the TabItems, over the
 // TabStripBackgroundView) and, above or below it, the content of the selected tab. Selecting a
 // tab, by SelectedIndex or by tapping its header, marks it selected, shows its content and raises
-// SelectionChanged. The phone stand-in draws no frames, so IsTabTransitionEnabled is kept but no
-// transition is played.
+// SelectionChanged; the first tab added is selected so. The phone stand-in draws no frames, so
+// IsTabTransitionEnabled is kept but no transition is played.
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -15,7 +15,7 @@ namespace Xamarin.CommunityToolkit.UI.Views
     public class TabView : ContentView
     {
         public static readonly BindableProperty SelectedIndexProperty =
-            BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(TabView), 0, propertyChanged: OnSelectedIndexChanged);
+            BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(TabView), -1, propertyChanged: OnSelectedIndexChanged);
 
         public static readonly BindableProperty IsTabTransitionEnabledProperty =
             BindableProperty.Create(nameof(IsTabTransitionEnabled), typeof(bool), typeof(TabView), false);
@@ -118,6 +118,10 @@ namespace Xamarin.CommunityToolkit.UI.Views
                 item.Owner = this;
             }
             UpdateTabs();
+            if (SelectedIndex < 0 && TabItems.Count > 0)
+            {
+                SelectedIndex = 0;
+            }
         }
 
         // Lays the headers out in equal columns over the strip's background, then marks the
