@@ -1425,7 +1425,7 @@ namespace TelteRex.ViewModels
         }
 
         public bool IsWorking { get; set; }
-        private void setInitialTestInfiniteScroll()
+        public void setInitialTestInfiniteScroll()
         {
             try
             {
@@ -1434,11 +1434,12 @@ namespace TelteRex.ViewModels
                     OnLoadMore = async () =>
                     {
                         // load the next page
-                        var pageIndex = Items.Count / PageSize;
+                        var pageIndex = (Items.Count + PageSize - 1) / PageSize;
 
-                        // Pages are requested at pageIndex + 1, so the first load begins at the
-                        // second page of 20.
-                        var items = await GetItemsAsync(pageIndex + 1, PageSize);
+                        // For example, 20 loaded items give page 1, which is items 20 to 39. A page
+                        // that came back part full was the last: 7 loaded items also give page 1,
+                        // which is empty, so the list stops growing.
+                        var items = await GetItemsAsync(pageIndex, PageSize);
 
                         // return the items that need to be added
                         return items;

@@ -23,6 +23,9 @@ namespace TelteRex.Views
         {
       
             InitializeComponent();
+            // The list binds Items and the Reload button RefreshCommand, made here from the trips
+            // loaded so far.
+            AppContext.Instance.MyGlobalTripsViewModel.setInitialTestInfiniteScroll();
             BindingContext = _viewModel = AppContext.Instance.MyGlobalTripsViewModel;
   
         }
