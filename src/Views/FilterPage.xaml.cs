@@ -34,6 +34,8 @@ namespace TelteRex.Views
         /// </summary>
         protected override async void OnAppearing()
         {
+            // The address choices are made from the upcoming trips, as the filter popup's are.
+            await _viewModel.SetAddresses();
             if(_viewModel.AddressList != null)
             {
                 foreach (AddressItem item in _viewModel.AddressList)
