@@ -369,6 +369,19 @@ namespace PhoneStandIn
             return null;
         }
 
+        // The Shell's menu button, which its bar shows instead of a back button while the menu may
+        // open: the flyout icon and what a screen reader says of it. The "menu" command taps it.
+        private string MenuButton()
+        {
+            if (!(App.MainPage is Shell shell) || shell.Navigation.NavigationStack.Count > 1 || FlyoutBehavior(shell) == Xamarin.Forms.FlyoutBehavior.Disabled)
+            {
+                return null;
+            }
+            var icon = shell.FlyoutIcon;
+            var spoken = icon == null ? "" : string.Join(": ", new[] { AutomationProperties.GetName(icon), AutomationProperties.GetHelpText(icon) }.Where(t => !string.IsNullOrEmpty(t)));
+            return "menu: " + ScreenText.Clean((icon as FontImageSource)?.Glyph ?? "(icon)") + (spoken.Length > 0 ? " (" + spoken + ")" : "");
+        }
+
         // The flyout behaviour set nearest the current page, as the Shell applies it.
         private static FlyoutBehavior FlyoutBehavior(Shell shell)
         {
@@ -506,7 +519,7 @@ namespace PhoneStandIn
             }
             else if (page != null)
             {
-                screen.Page(page, (App.MainPage as Shell)?.CurrentState?.Location?.OriginalString);
+                screen.Page(page, (App.MainPage as Shell)?.CurrentState?.Location?.OriginalString, MenuButton());
                 if (App.MainPage is Shell current && current.CurrentItem != null && Shell.GetTabBarIsVisible(page))
                 {
                     var item = current.CurrentItem;

@@ -55,11 +55,16 @@ namespace PhoneStandIn
             return target;
         }
 
-        // The page under its title and, in a Shell, its location (the route "go" takes).
-        public void Page(Page page, string location = null)
+        // The page under its title and, in a Shell, its location (the route "go" takes) and the
+        // menu button when the bar shows one.
+        public void Page(Page page, string location = null, string menuButton = null)
         {
             var title = Clean(page.Title);
             _lines.Add("# " + (title.Length > 0 ? title : "(no title)") + (location != null ? "  (" + location + ")" : ""));
+            if (menuButton != null)
+            {
+                _lines.Add(menuButton);
+            }
             var titleView = Shell.GetTitleView(page);
             if (titleView != null)
             {
