@@ -70,11 +70,13 @@ namespace PhoneStandIn
             {
                 Show(titleView);
             }
-            var toolbar = page.ToolbarItems.Where(t => !string.IsNullOrEmpty(t.Text)).ToList();
+            // A toolbar item shows its text, else its icon font glyph (such as {f0b0}).
+            var toolbar = page.ToolbarItems.Select(t => (item: t, text: Clean(t.Text).Length > 0 ? Clean(t.Text) : Clean((t.IconImageSource as FontImageSource)?.Glyph)))
+                .Where(t => t.text.Length > 0).ToList();
             if (toolbar.Count > 0)
             {
                 _lines.Add("toolbar: " + string.Join("  ", toolbar.Select(t =>
-                    Mark(Add(t.Text, null, ((IMenuItemController)t).Activate), t.Text))));
+                    Mark(Add(t.text, null, ((IMenuItemController)t.item).Activate), t.text))));
             }
             Show(page);
         }
@@ -351,6 +353,11 @@ namespace PhoneStandIn
             if (!string.IsNullOrWhiteSpace(name))
             {
                 return Clean(name);
+            }
+            // In a grid, the label on the same row names it (a switch in one column, its label in the next).
+            if (element.Parent is Grid grid && grid.Children.OfType<Label>().FirstOrDefault(l => l.IsVisible && Grid.GetRow(l) == Grid.GetRow(element) && Clean(l.Text).Length > 0) is Label rowLabel)
+            {
+                return Clean(rowLabel.Text);
             }
             if (element.Parent is Layout<View> layout)
             {
