@@ -469,8 +469,8 @@ namespace PhoneStandIn
         }
 
         // Waits for the main thread to be quiet (and for a loading dialog to go), then reads the
-        // screen. Reading it can start work (a list row appearing loads more), so then it waits
-        // and reads again.
+        // screen. Reading it can start work (a page made and appearing, a list row appearing loads
+        // more), so then it waits and reads again.
         private string Read()
         {
             var end = DateTime.UtcNow + Longest;
@@ -485,7 +485,7 @@ namespace PhoneStandIn
                 var before = _loop.Runs;
                 _screen = _loop.Invoke(Draw);
                 _loop.WaitIdle(Settle, end - DateTime.UtcNow);
-                if ((_loop.Runs == before + 1 && UserDialogs.Instance.LoadingText == null) || DateTime.UtcNow >= end)
+                if ((_loop.Runs == before + 1 && UserDialogs.Instance.LoadingText == null && !Working()) || DateTime.UtcNow >= end)
                 {
                     break;
                 }
