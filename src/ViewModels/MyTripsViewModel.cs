@@ -122,6 +122,9 @@ namespace TelteRex.ViewModels
 
             FilteredTrips = new RangeEnabledObservableCollection<Trip>();
             FilteredOldTrips = new RangeEnabledObservableCollection<Trip>();
+            // The tabbed trips page's views bind Trips and OldTrips: they show the same lists.
+            Trips = FilteredTrips;
+            OldTrips = FilteredOldTrips;
             trips = new List<Trip>(); ;        // All trips
             oldTrips = new List<Trip>();     // All old trips
             // The trip service is taken from the platform's service provider. If it is not
@@ -1426,7 +1429,7 @@ namespace TelteRex.ViewModels
         }
 
         public bool IsWorking { get; set; }
-        private void setInitialTestInfiniteScroll()
+        public void setInitialTestInfiniteScroll()
         {
             try
             {
@@ -1435,11 +1438,12 @@ namespace TelteRex.ViewModels
                     OnLoadMore = async () =>
                     {
                         // load the next page
-                        var pageIndex = Items.Count / PageSize;
+                        var pageIndex = (Items.Count + PageSize - 1) / PageSize;
 
-                        // Pages are requested at pageIndex + 1, so the first load begins at the
-                        // second page of 20.
-                        var items = await GetItemsAsync(pageIndex + 1, PageSize);
+                        // For example, 20 loaded items give page 1, which is items 20 to 39. A page
+                        // that came back part full was the last: 7 loaded items also give page 1,
+                        // which is empty, so the list stops growing.
+                        var items = await GetItemsAsync(pageIndex, PageSize);
 
                         // return the items that need to be added
                         return items;

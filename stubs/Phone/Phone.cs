@@ -398,6 +398,19 @@ namespace PhoneStandIn
             return null;
         }
 
+        // The Shell's menu button, which its bar shows instead of a back button while the menu may
+        // open: the flyout icon and what a screen reader says of it. The "menu" command taps it.
+        private string MenuButton()
+        {
+            if (!(App.MainPage is Shell shell) || shell.Navigation.NavigationStack.Count > 1 || FlyoutBehavior(shell) == Xamarin.Forms.FlyoutBehavior.Disabled)
+            {
+                return null;
+            }
+            var icon = shell.FlyoutIcon;
+            var spoken = icon == null ? "" : string.Join(": ", new[] { AutomationProperties.GetName(icon), AutomationProperties.GetHelpText(icon) }.Where(t => !string.IsNullOrEmpty(t)));
+            return "menu: " + ScreenText.Clean((icon as FontImageSource)?.Glyph ?? "(icon)") + (spoken.Length > 0 ? " (" + spoken + ")" : "");
+        }
+
         // The flyout behaviour set nearest the current page, as the Shell applies it.
         private static FlyoutBehavior FlyoutBehavior(Shell shell)
         {
@@ -462,8 +475,8 @@ namespace PhoneStandIn
         }
 
         // Waits for the main thread to be quiet (and for a loading dialog to go), then reads the
-        // screen. Reading it can start work (a list row appearing loads more, a page made when it
-        // is first shown appears), so then it waits and reads again.
+        // screen. Reading it can start work (a page made and appearing, a list row appearing loads
+        // more), so then it waits and reads again.
         private string Read()
         {
             var end = DateTime.UtcNow + Longest;
@@ -545,7 +558,7 @@ namespace PhoneStandIn
             }
             else if (page != null)
             {
-                screen.Page(page, (App.MainPage as Shell)?.CurrentState?.Location?.OriginalString);
+                screen.Page(page, (App.MainPage as Shell)?.CurrentState?.Location?.OriginalString, MenuButton());
                 if (App.MainPage is Shell current && current.CurrentItem != null && Shell.GetTabBarIsVisible(page))
                 {
                     var item = current.CurrentItem;
