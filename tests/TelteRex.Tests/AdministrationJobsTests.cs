@@ -6,6 +6,8 @@ using TelteRex.Models.Permissions;
 using TelteRex.Models.Users;
 using Xunit;
 
+using static TelteRex.Tests.PhoneScreens;
+
 namespace TelteRex.Tests
 {
     /// <summary>
@@ -39,25 +41,6 @@ namespace TelteRex.Tests
             Until(phone, "menu Hantera Resenärer", "[1] " + traveler);
             Until(phone, "tap " + traveler, shown);
             return phone;
-        }
-
-        /// <summary>
-        /// Runs the command and waits until the screen shows what it should: the phone reads the
-        /// screen once its main thread is quiet, and a slow answer from the server can come later.
-        /// </summary>
-        private static string Until(Phone phone, string command, Func<string, bool> shows)
-        {
-            var screen = phone.Run(command);
-            for (var tries = 0; tries < 20 && !shows(screen); tries++)
-            {
-                screen = phone.Run("wait 0.5");
-            }
-            return screen;
-        }
-
-        private static string Until(Phone phone, string command, string text)
-        {
-            return Until(phone, command, screen => screen.Contains(text));
         }
 
         private static string Line(string screen, string start)

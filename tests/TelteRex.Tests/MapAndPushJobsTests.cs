@@ -16,6 +16,8 @@ using TelteRex.Views;
 using Xamarin.Forms;
 using Xunit;
 
+using static TelteRex.Tests.PhoneScreens;
+
 namespace TelteRex.Tests
 {
     /// <summary>
@@ -57,17 +59,6 @@ namespace TelteRex.Tests
             }
         }
 
-        // The position arrives over the hub, so the user looks again until it shows.
-        private static string ShowUntil(Phone phone, string shows)
-        {
-            var screen = phone.Screen;
-            for (var i = 0; i < 25 && !screen.Contains(shows); i++)
-            {
-                screen = phone.Run("wait 0.2");
-            }
-            return screen;
-        }
-
         // Apps that earlier tests started in this process may still listen for pushes until they
         // are collected; a phone runs one app.
         private static string Push(Phone phone, string message)
@@ -87,38 +78,6 @@ namespace TelteRex.Tests
             }
         }
 
-        private static string Row(string screen, string text)
-        {
-            return screen.Split('\n').FirstOrDefault(l => l.Contains(text));
-        }
-
-        private static T OnMain<T>(Func<T> work)
-        {
-            var result = default(T);
-            Exception error = null;
-            using (var done = new ManualResetEventSlim())
-            {
-                Device.BeginInvokeOnMainThread(() =>
-                {
-                    try
-                    {
-                        result = work();
-                    }
-                    catch (Exception e)
-                    {
-                        error = e;
-                    }
-                    done.Set();
-                });
-                Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
-            }
-            if (error != null)
-            {
-                throw error;
-            }
-            return result;
-        }
-
         [Fact]
         public async Task VisaKartaFollowsTheCarUntilTheUserLeavesAndMyMapShowsItsRoute()
         {
@@ -133,10 +92,10 @@ namespace TelteRex.Tests
                 Assert.Contains("pin: Sveavägen 10, Stockholm @ 59.3345, 18.0632", map);
                 Assert.Contains("pin: Vårdcentralen | Danderydsvägen 5, Danderyd @ 59.3920, 18.0410", map);
                 // The car at its latest position, asked from the hub.
-                Assert.Contains("pin: Bil | Startposition @ 59.3500, 18.0600", ShowUntil(phone, "@ 59.3500, 18.0600"));
+                Assert.Contains("pin: Bil | Startposition @ 59.3500, 18.0600", Until(phone, "show", "@ 59.3500, 18.0600"));
 
                 await PostPosition("7351", 59.36, 18.05);
-                var moved = ShowUntil(phone, "@ 59.3600, 18.0500");
+                var moved = Until(phone, "show", "@ 59.3600, 18.0500");
                 Assert.Contains("pin: Bil | Startposition @ 59.3600, 18.0500", moved);
                 Assert.Contains("map: centre 59.3600, 18.0500, radius 1 km", moved);
 

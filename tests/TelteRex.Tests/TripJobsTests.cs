@@ -15,6 +15,8 @@ using TelteRex.ViewModels;
 using Xamarin.Forms;
 using Xunit;
 
+using static TelteRex.Tests.PhoneScreens;
+
 namespace TelteRex.Tests
 {
     /// <summary>
@@ -42,52 +44,9 @@ namespace TelteRex.Tests
             return phone;
         }
 
-        // "Ja!" cancels or rebooks off the main thread, so the list comes back after the server has
-        // answered: the user looks again until it shows.
-        private static string ShowUntil(Phone phone, string screen, Func<string, bool> shows)
-        {
-            for (var i = 0; i < 20 && !shows(screen); i++)
-            {
-                screen = phone.Run("wait 0.2");
-            }
-            return screen;
-        }
-
-        private static string Row(string screen, string text)
-        {
-            return screen.Split('\n').FirstOrDefault(l => l.Contains(text));
-        }
-
         private static List<string> TripRows(string screen)
         {
             return screen.Split('\n').Where(l => l.Contains("| Från: |")).ToList();
-        }
-
-        private static T OnMain<T>(Func<T> work)
-        {
-            var result = default(T);
-            Exception error = null;
-            using (var done = new ManualResetEventSlim())
-            {
-                Device.BeginInvokeOnMainThread(() =>
-                {
-                    try
-                    {
-                        result = work();
-                    }
-                    catch (Exception e)
-                    {
-                        error = e;
-                    }
-                    done.Set();
-                });
-                Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
-            }
-            if (error != null)
-            {
-                throw error;
-            }
-            return result;
         }
 
         // The header colour of each trip card in the current page's list, as drawn.
@@ -243,11 +202,11 @@ namespace TelteRex.Tests
             {
                 phone.Run("tap Storgatan 3");
                 var asked = phone.Run("toggle Avboka resan");
-                var listAfterCancel = ShowUntil(phone, phone.Run("tap Ja!"), s => s.Contains("  (//MyTripsPage)\n") && Row(s, "Storgatan 3").Contains("Avbokad"));
+                var listAfterCancel = Until(phone, "tap Ja!", s => s.Contains("  (//MyTripsPage)\n") && Row(s, "Storgatan 3").Contains("Avbokad"));
                 var cancelled = await _server.TripService.GetTripAsync(108);
                 phone.Run("tap Storgatan 3");
                 var askedAgain = phone.Run("toggle Avboka resan");
-                var listAfterRebook = ShowUntil(phone, phone.Run("tap Ja!"), s => s.Contains("  (//MyTripsPage)\n") && Row(s, "Storgatan 3").Contains("| Bokad |"));
+                var listAfterRebook = Until(phone, "tap Ja!", s => s.Contains("  (//MyTripsPage)\n") && Row(s, "Storgatan 3").Contains("| Bokad |"));
                 var rebooked = await _server.TripService.GetTripAsync(108);
 
                 Assert.Contains("Är du helt säker på att du vill avboka?", asked);
@@ -269,7 +228,7 @@ namespace TelteRex.Tests
             {
                 phone.Run("tap Storgatan 3");
                 phone.Run("toggle Avboka resan");
-                var screen = ShowUntil(phone, phone.Run("tap Ja!"), s => s.Contains("(popup over //MyTripsPage)"));
+                var screen = Until(phone, "tap Ja!", s => s.Contains("(popup over //MyTripsPage)"));
                 var after = phone.Run("tap Ok");
 
                 Assert.Contains("Något har gått fel", screen);
