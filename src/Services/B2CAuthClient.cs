@@ -57,11 +57,11 @@ namespace TelteRex.Services
         /// <summary>
         /// Sends the user to the separate password-reset B2C policy with a new interactive sign-in.
         /// </summary>
-        public Task<AuthenticationResult> OnForgotPassword()
+        public async Task<AuthenticationResult> OnForgotPassword()
         {
             try
             {
-                return App.AuthenticationClient.AcquireTokenInteractive(Models.Environment.EnvironmentSettings.Instance.ActiveEnvironment.Msal.Scopes)
+                return await App.AuthenticationClient.AcquireTokenInteractive(Models.Environment.EnvironmentSettings.Instance.ActiveEnvironment.Msal.Scopes)
                     .WithPrompt(Prompt.SelectAccount)
                     .WithParentActivityOrWindow(App.UIParent)
                     .WithB2CAuthority(Models.Environment.EnvironmentSettings.Instance.ActiveEnvironment.Msal.AuthorityPasswordReset)

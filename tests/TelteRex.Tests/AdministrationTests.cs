@@ -38,5 +38,15 @@ namespace TelteRex.Tests
             Assert.Equal("ok", await _app.AdministrationService.RemoveUserAsync(token, added.userId, 1));
             Assert.DoesNotContain((await _app.AdministrationService.GetOrganizationAsync(token, 1)).users, u => u.id == added.userId);
         }
+
+        [Fact]
+        public async Task ACallCarriesOnlyItsOwnToken()
+        {
+            var token = await _app.SignInAsync(TripServerFixture.Admin);
+
+            Assert.NotNull(await _app.AdministrationService.GetOrganizationAsync(token, 1));
+            // Without a token of its own the server refuses the next call.
+            Assert.Null(await _app.AdministrationService.GetOrganizationAsync("", 1));
+        }
     }
 }

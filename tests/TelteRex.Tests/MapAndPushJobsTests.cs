@@ -11,6 +11,7 @@ using TelteRex.Models.Cars;
 using TelteRex.Models.Environment;
 using TelteRex.Models.Trips;
 using TelteRex.Services;
+using TelteRex.Services.SignalR;
 using TelteRex.ViewModels;
 using TelteRex.Views;
 using Xamarin.Forms;
@@ -118,6 +119,28 @@ namespace TelteRex.Tests
                 Assert.Contains("map: centre 59.3345, 18.0632, radius 10 km", myMap);
                 phone.Run("back");
                 Assert.Empty(phone.Crashes);
+            }
+        }
+
+        [Fact]
+        public async Task AHubStartedAgainSendsEachPositionOnce()
+        {
+            using (var phone = LogIn(TripServerFixture.Admin))
+            {
+                var client = new SignalRClient();
+                var received = 0;
+                client.PositionChanged += (sender, e) => { if (e.Latitude == 59.31) Interlocked.Increment(ref received); };
+                Assert.True(await client.StartSignalService());
+                await client.StartListenToCar("4812");
+                // As after a failed join: the hub is started again and the car joined again.
+                Assert.True(await client.StartSignalService());
+                await client.StartListenToCar("4812");
+
+                await PostPosition("4812", 59.31, 18.02);
+                Thread.Sleep(1000);
+                await client.StopListenToCar("4812");
+
+                Assert.Equal(1, received);
             }
         }
 

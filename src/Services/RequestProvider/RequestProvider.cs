@@ -19,16 +19,14 @@ namespace TelteRex.Services.RequestProvider
     public class RequestProvider
     {
         /// <summary>
-        /// One shared client for all requests; headers set in GetHttpClient stay on it for later
-        /// requests.
+        /// One shared handler, and so one connection pool, for all requests; each request gets a
+        /// client of its own over it, so the headers set in GetHttpClient go with that request only.
         /// </summary>
-        private HttpClient httpClient = null;
+        private readonly HttpClientHandler httpHandler = new HttpClientHandler();
         private readonly JsonSerializerSettings _serializerSettings;
 
         private RequestProvider()
         {
-            httpClient = new HttpClient();
-            httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             _serializerSettings = new JsonSerializerSettings
             {
                 ContractResolver = new CamelCasePropertyNamesContractResolver(),
@@ -53,15 +51,16 @@ namespace TelteRex.Services.RequestProvider
 
         private HttpClient GetHttpClient(string token, Tuple<string, string> authHeader, Dictionary<string, string> customHeaders)
         {
-            // Created a shared HttpClient instance, because:     
-            // * HttpClient holds it's own connection pool internally - so we benefit by not creating new HttpClient's for each request.
+            // A client over the shared handler, because:
+            // * The handler holds the connection pool - so we benefit by not creating new pools for each request.
             // * I disposing HttpClient you can run into issues such as socket exhaustion.
             // * Could have used IHttpClientFactory, but not available with Mono/XF when this sample was last updated => https://github.com/dotnet/corefx/issues/42431
             // * If you need to use multiple HttpClient, please do remember to implement DelegatingHandler instead of modifying the HTTPClient after it was created! 
+            var httpClient = new HttpClient(httpHandler, false);
+            httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             if (!string.IsNullOrEmpty(token))
             {
-                // Authorization is a default header, so it remains for later calls that pass no
-                // token; an authHeader given too replaces the bearer value.
+                // An authHeader given too replaces the bearer value.
                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
             }
 
@@ -123,7 +122,8 @@ namespace TelteRex.Services.RequestProvider
             {
                 var client = GetHttpClient(token, authHeader, customHeaders);
                 // Note ::  System Framework version 4.8 does not contain HttpMethod.Patch, instead we have to implement it ourselves:)
-                var response = await client.PatchAsync(uri, null);
+                var content = new StringContent(data, Encoding.UTF8, "application/json");
+                var response = await client.PatchAsync(uri, content);
                 if (response.IsSuccessStatusCode)
                 {
                     return "ok";

@@ -67,7 +67,11 @@ namespace TelteRex.Services.SignalR
                 // EnvironmentSettingsReader, plus "/api".
                 var hubUrl = EnvironmentSettings.Instance.ActiveEnvironment.ApiEndPointNotification + "/api";
                 // Each call builds a new connection and replaces the field; the previous
-                // connection object is not stopped here.
+                // connection is stopped and disposed first, so its events do not come twice.
+                if (digorHub != null)
+                {
+                    await digorHub.DisposeAsync();
+                }
                 this.digorHub = new HubConnectionBuilder()
                     .WithAutomaticReconnect()
                     .WithUrl(hubUrl, options =>
@@ -153,6 +157,11 @@ namespace TelteRex.Services.SignalR
                     {
                         await digorHub.InvokeAsync("JoinGroup", vehicleId);
                     }
+                    else
+                    {
+                        // No new hub: the first failure is reported below.
+                        throw;
+                    }
 
                 }
                 catch (Exception e2)
@@ -183,6 +192,10 @@ namespace TelteRex.Services.SignalR
                     if (started)
                     {
                         await digorHub.InvokeAsync("LeaveGroup", vehicleId);
+                    }
+                    else
+                    {
+                        throw;
                     }
 
                 }
