@@ -65,8 +65,8 @@ namespace TelteRex.ViewModels
         {
             Sentry.SentrySdk.AddBreadcrumb("LoginViewModel", "clicked");
             UserDialogs.Instance.ShowLoading("Loggar in");
-            // Set for the whole interactive flow; it is reset only on the success path further
-            // down, so every catch branch that returns leaves it true.
+            // Set for the whole interactive flow; each way out resets it once the login page has
+            // been shown again.
             AppContext.Instance.isLoggingIn = true;
             AuthenticationResult result;
             try
@@ -140,6 +140,7 @@ namespace TelteRex.ViewModels
                         else
                         {
                             await Shell.Current.GoToAsync($"//{nameof(LoginPage)}");
+                            AppContext.Instance.isLoggingIn = false;
                             return;
                         }
                     }
@@ -151,6 +152,7 @@ namespace TelteRex.ViewModels
                         if (msEx.Message != null && msEx.Message.Contains("AADB2C90091"))
                         {
                             await Shell.Current.GoToAsync($"//{nameof(LoginPage)}");
+                            AppContext.Instance.isLoggingIn = false;
                             return;
                         }
                     }
@@ -160,11 +162,13 @@ namespace TelteRex.ViewModels
                     if (ex.ErrorCode == "authentication_canceled")
                     {
                         await Shell.Current.GoToAsync($"//{nameof(LoginPage)}");
+                        AppContext.Instance.isLoggingIn = false;
                         return;
                     }
                     else
                     {
                         await Shell.Current.GoToAsync($"//{nameof(LoginPage)}");
+                        AppContext.Instance.isLoggingIn = false;
                         return;
                     }
                 }
@@ -179,6 +183,7 @@ namespace TelteRex.ViewModels
                 Analytic.AppCenterAnalyze.AnalyzeError(ex, properties);
                 UserDialogs.Instance.HideLoading();
                 await Shell.Current.GoToAsync($"//{nameof(LoginPage)}");
+                AppContext.Instance.isLoggingIn = false;
 
                 return;
             }
@@ -291,6 +296,9 @@ namespace TelteRex.ViewModels
                 Dictionary<string, string> claims = new Dictionary<string, string>();
                 
                 CommonHelper.GetClaims(result, claims);
+                AppContext.Instance.MyGlobalTripsViewModel.CurrentClaims = claims;
+                AppContext.Instance.adminTravelersViewModel.SetLoggedInUserFromClaims(claims);
+                await AppContext.Instance.TestSettingsGlobalViewModel.SetEnvironment();
 
                 List<Traveler> travelers = await _travelerService.GetTravelersAsync();
                 if (travelers != null && travelers.Count > 0)
@@ -303,11 +311,13 @@ namespace TelteRex.ViewModels
                 }
                 else
                 {
-                    // An empty or null traveller list ends the flow here; isLoggingIn stays true
-                    // and the client is not rebuilt.
+                    // An empty or null traveller list ends the flow here, and the client is rebuilt
+                    // as at the end.
                     RgPopInfoConfirm popup = new RgPopInfoConfirm("warning.json", "Något har gått fel", "Inga resenärer är registrerade för denna användare", "Ok", true);
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(popup);
                     UserDialogs.Instance.HideLoading();
+                    AppContext.Instance.isLoggingIn = false;
+                    App.SetupAuthenticationClient();
                     return;
                 }
 
@@ -328,14 +338,22 @@ namespace TelteRex.ViewModels
                 UserDialogs.Instance.HideLoading();
                 if (ex.Message != null && ex.Message.Contains("AADB2C90118"))
                 {
-                    result = await OnForgotPassword();
-                    if (result != null)
+                    try
                     {
-                        await Shell.Current.GoToAsync($"//{nameof(LogoutPage)}");
+                        result = await OnForgotPassword();
+                        if (result != null)
+                        {
+                            await Shell.Current.GoToAsync($"//{nameof(LogoutPage)}");
 
+                        }
+                        else
+                        {
+                            await Shell.Current.GoToAsync($"//{nameof(LoginPage)}");
+                        }
                     }
-                    else
+                    catch (MsalException)
                     {
+                        // OnForgotPassword rethrows only the user's cancel (AADB2C90091).
                         await Shell.Current.GoToAsync($"//{nameof(LoginPage)}");
                     }
                 }
@@ -351,8 +369,8 @@ namespace TelteRex.ViewModels
             }
             AppContext.Instance.isLoggingIn = false;
             UserDialogs.Instance.HideLoading();
-            // Runs after success and after the caught errors, but not after the early return when
-            // no travellers exist.
+            // Runs after success and after the caught errors; the early return when no travellers
+            // exist does the same.
             App.SetupAuthenticationClient();
         }
 

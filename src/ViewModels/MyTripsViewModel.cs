@@ -448,12 +448,10 @@ namespace TelteRex.ViewModels
                 t.SetColors();
 
                 // While a filter is active, the whole filter is rerun, so the hidden traveller is
-                // also removed from the filtered result. The call returns before the list is
-                // updated.
+                // also removed from the filtered result.
                 if (IsFiltering)
                 {
-                    var loadTrips = new Task(async () => await FilterTrips());
-                    loadTrips.Start();
+                    await FilterTrips();
                     return;
                 }
 
@@ -461,13 +459,11 @@ namespace TelteRex.ViewModels
                 // tap happened is refreshed.
                 if (isOld)
                 {
-                    var loadTrips = new Task(async () => await SetFilteredOldTrips(oldTrips));
-                    loadTrips.Start();
+                    await SetFilteredOldTrips(oldTrips);
                     return;
                 }
 
-                var laodTrips = new Task(async () => await SetFilteredTrips(trips));
-                laodTrips.Start();
+                await SetFilteredTrips(trips);
             }
             catch (Exception ex)
             {
@@ -1170,7 +1166,8 @@ namespace TelteRex.ViewModels
         }
         /// <summary>
         /// Both branches pass the new theme name to the trip palette. The trips are then recoloured
-        /// and both lists rebuilt off the UI thread so the items are recreated with the new colours.
+        /// and both lists rebuilt on the UI thread so the items are recreated with the new colours;
+        /// an active filter is run again.
         /// </summary>
         private void Current_RequestedThemeChanged(object sender, AppThemeChangedEventArgs e)
         {
@@ -1183,12 +1180,12 @@ namespace TelteRex.ViewModels
                 StyleConstants.SetTripColors(e.RequestedTheme.ToString()); 
             }
 
-            Task.Run(async () =>
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 // The colours were set on each trip when it loaded, so they are set again first.
                 trips.ForEach(t => TripHelper.SetTrip(t, t.traveler));
                 oldTrips.ForEach(t => TripHelper.SetTrip(t, t.traveler));
-                await SetFilteredTrips(trips);
+                await (IsFiltering ? FilterTrips() : SetFilteredTrips(trips));
                 await SetFilteredOldTrips(oldTrips);
             });
 
@@ -1407,7 +1404,7 @@ namespace TelteRex.ViewModels
         private void Success_onButtonPress()
         {
             IsFiltering = false;
-            Task.Run(() => SetFilteredTrips(trips));
+            _ = SetFilteredTrips(trips);
         }
 
 

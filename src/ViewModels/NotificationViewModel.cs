@@ -75,7 +75,7 @@ namespace TelteRex.ViewModels
 
                 }
 
-                HttpClient httpClient = new HttpClient();
+                using HttpClient httpClient = new HttpClient();
                 httpClient.BaseAddress = new Uri(EnvironmentSettings.Instance.ActiveEnvironment.ApiEndPointNotification);
 
                 // Register the device with the Notifications Hub 
@@ -84,12 +84,16 @@ namespace TelteRex.ViewModels
                 // reflects the current traveler list.
                 deviceRegistration.Tags = travelersIds;
                 var content = new StringContent(JsonConvert.SerializeObject(deviceRegistration), Encoding.UTF8, "application/json");
-                // Blocking on Result here means the calling thread waits for the HTTP round trip;
-                // the success flag is not used and all exceptions are swallowed.
-                var result = httpClient.PostAsync("/api/notifications/register", content).Result.IsSuccessStatusCode;
+                // A refused registration is reported as an error, as one that fails.
+                (await httpClient.PostAsync("/api/notifications/register", content)).EnsureSuccessStatusCode();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Collections.Generic.Dictionary<string, string> eventDict = new System.Collections.Generic.Dictionary<string, string>
+                {
+                    { nameof(NotificationViewModel) + ":" + nameof(RegisterDeviceForNotifications), e.ToString() }
+                };
+                Analytic.AppCenterAnalyze.AnalyzeError(e, eventDict);
             }
         }
 

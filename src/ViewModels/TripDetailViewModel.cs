@@ -49,8 +49,8 @@ namespace TelteRex.ViewModels
 
             setSwitchScale();
 
-            // The handler is attached to the application and never detached, so the application
-            // keeps every instance of this view model alive.
+            // The handler is never detached; the application holds its theme handlers weakly, so
+            // an instance that is no longer used can still be collected.
             Xamarin.Forms.Application.Current.RequestedThemeChanged +=
                 Current_RequestedThemeChanged;
 
@@ -426,14 +426,13 @@ namespace TelteRex.ViewModels
         }
 
         /// <summary>
-        /// Starts the update on an unawaited task, so exceptions outside UpdateTrip's own handlers
-        /// are not observed by the caller.
+        /// Runs the update on the main thread, where the popup's button was pressed, since it ends
+        /// with Shell navigation.
         /// </summary>
-        private void _onButton1Press()
+        private async void _onButton1Press()
         {
 
-            Task task = new Task(async () => { await UpdateTrip(); });
-            task.Start();
+            await UpdateTrip();
 
         }
 
@@ -457,7 +456,7 @@ namespace TelteRex.ViewModels
             string icon = "warning.json";
             if (_isTripCanceled)
             {
-                if (isTripIsRescheduable())
+                if (isTripIsRescheduable(trip))
                 {
                     message = "Är du helt säker på att du vill" + Environment.NewLine + "boka på resan igen?";
                     icon = "stars.json";
@@ -489,7 +488,7 @@ namespace TelteRex.ViewModels
                 await PopupNavigation.Instance.PushAsync(rg, true);
             }
         }
-        private bool isTripIsRescheduable()
+        private bool isTripIsRescheduable(Trip trip)
         {
             try
             {
@@ -537,7 +536,6 @@ namespace TelteRex.ViewModels
                                       "Kartan ej tillgänglig",
                                       message,
                                       "Ok", true);
-                isPopUp = true;
                 await PopupNavigation.Instance.PushAsync(rg, true);
             }
             catch (Exception)
@@ -554,7 +552,6 @@ namespace TelteRex.ViewModels
                                   "Ok", "Avbryt", true, false);
             rg.onButton1Press += _onMapButton1Press;
             rg.onButton2Press += _onMapButton2Press;
-            isPopUp = true;
             await PopupNavigation.Instance.PushAsync(rg, true);
 
         }
@@ -752,7 +749,7 @@ namespace TelteRex.ViewModels
                         // Cancelled trips count as passed once fewer than three hours remain to
                         // pickup, since rebooking is no longer possible; active trips count as
                         // passed only after pickup.
-                        if (isTripIsRescheduable())
+                        if (isTripIsRescheduable(trip1))
                         {
                             timeHasPassed = false;
                             

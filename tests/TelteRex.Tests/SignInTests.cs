@@ -234,6 +234,29 @@ namespace TelteRex.Tests
         }
 
         [Fact]
+        public void ForcedLoginAsAnotherUserMakesThemTheSignedInUser()
+        {
+            _server.NewDevice();
+            using (var phone = _server.StartApp(TripServerFixture.Viewer))
+            {
+                phone.Run("tap Login");
+                phone.Run("menu Logga ut");
+                // Past the tester's PIN: the forced login with the test-mode authority, as Karin.
+                System.Environment.SetEnvironmentVariable("TELTEREX_SIGNIN", Karin);
+                PhoneScreens.OnMain(() =>
+                {
+                    App.SetupAuthenticationClient(EnvironmentSettings.Instance.ActiveEnvironment.Msal.AuthoritySigninTestMode);
+                    return new TelteRex.ViewModels.LoginViewModel().ForcedLoginClicked();
+                }).Wait();
+
+                Assert.Contains("Sara Ek", phone.Run("show"));
+                var mine = PhoneScreens.Until(phone, "menu Min sida", Karin);
+                Assert.Contains("skriv in epost: " + Karin, mine);
+                Assert.Empty(phone.Crashes);
+            }
+        }
+
+        [Fact]
         public async Task LogOutForgetsTheAccountAndTheNextStartShowsTheLogin()
         {
             _server.NewDevice();

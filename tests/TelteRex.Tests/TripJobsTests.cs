@@ -65,6 +65,16 @@ namespace TelteRex.Tests
             return element is ListView list ? new[] { list } : element.LogicalChildren.SelectMany(Lists);
         }
 
+        // Counts the changes to the lists that the trips page binds that come off the main thread.
+        private static Func<int> ChangesOffTheMainThread()
+        {
+            var count = 0;
+            var trips = TelteRex.Platform.AppContext.Instance.MyGlobalTripsViewModel;
+            trips.FilteredTrips.CollectionChanged += (sender, e) => count += Device.IsInvokeRequired ? 1 : 0;
+            trips.FilteredOldTrips.CollectionChanged += (sender, e) => count += Device.IsInvokeRequired ? 1 : 0;
+            return () => count;
+        }
+
         [Fact]
         public async Task UpcomingTripsOfTheTravellersAndPullToRefresh()
         {
@@ -103,10 +113,16 @@ namespace TelteRex.Tests
         {
             using (var phone = LogIn(TripServerFixture.Admin))
             {
+                var offMain = ChangesOffTheMainThread();
                 var hidden = phone.Run("tap Anna Svensson");
                 var hiddenOld = phone.Run("tap Avslutade");
                 var shownOld = phone.Run("tap Anna Svensson");
                 var shown = phone.Run("tap Resor");
+                // With a filter on, the filter runs again.
+                phone.Run("tap {f0b0}");
+                phone.Run("toggle Hornsgatan 100");
+                phone.Run("tap Filtrera");
+                var filteredHidden = phone.Run("tap Anna Svensson");
 
                 // The chip's tick becomes a cross.
                 Assert.EndsWith("Anna Svensson", Row(hidden, "(tap area) | {f00d} |"));
@@ -115,6 +131,10 @@ namespace TelteRex.Tests
                 Assert.All(TripRows(hiddenOld), r => Assert.Contains("Olof Nilsson", r));
                 Assert.Contains(TripRows(shownOld), r => r.Contains("Anna Svensson | {f058} | Genomförd"));
                 Assert.Contains(TripRows(shown), r => r.Contains("Anna Svensson"));
+                Assert.Contains("Rensa Filter", filteredHidden);
+                Assert.NotEmpty(TripRows(filteredHidden));
+                Assert.All(TripRows(filteredHidden), r => Assert.Contains("Olof Nilsson | {f274} | Bokad | Från: | Hornsgatan 100", r));
+                Assert.Equal(0, offMain());
                 Assert.Empty(phone.Crashes);
             }
         }
@@ -140,6 +160,7 @@ namespace TelteRex.Tests
         {
             using (var phone = LogIn(TripServerFixture.Admin))
             {
+                var offMain = ChangesOffTheMainThread();
                 var all = TripRows(phone.Screen).Count;
                 Assert.Contains("Hornsgatan 100: [ ]", phone.Run("tap {f0b0}"));
                 phone.Run("toggle Hornsgatan 100");
@@ -163,6 +184,7 @@ namespace TelteRex.Tests
                 Assert.Contains("Filtrera resor", nothing);
                 Assert.Contains("Inga resor hittades vid filtreringen", nothing);
                 Assert.Equal(all, TripRows(afterNothing).Count);
+                Assert.Equal(0, offMain());
                 Assert.Empty(phone.Crashes);
             }
         }
@@ -200,6 +222,8 @@ namespace TelteRex.Tests
             await _server.SignInAsync(TripServerFixture.Admin);
             using (var phone = LogIn(TripServerFixture.Admin))
             {
+                var navigatedOffMain = 0;
+                ((Shell)phone.App.MainPage).Navigating += (sender, e) => navigatedOffMain += Device.IsInvokeRequired ? 1 : 0;
                 phone.Run("tap Storgatan 3");
                 var asked = phone.Run("toggle Avboka resan");
                 var listAfterCancel = Until(phone, "tap Ja!", s => s.Contains("  (//MyTripsPage)\n") && Row(s, "Storgatan 3").Contains("Avbokad"));
@@ -216,6 +240,7 @@ namespace TelteRex.Tests
                 Assert.Contains("boka på resan igen?", askedAgain);
                 Assert.Contains("| Bokad |", Row(listAfterRebook, "Storgatan 3"));
                 Assert.False(rebooked.isCancelled);
+                Assert.Equal(0, navigatedOffMain);
                 Assert.Empty(phone.Crashes);
             }
         }
@@ -398,6 +423,14 @@ namespace TelteRex.Tests
                 var afterAvbryt = phone.Run("tap Avbryt");
                 Assert.Contains("Avboka resan: off", afterAvbryt);
                 Assert.Contains("Bil på väg", afterAvbryt);
+                phone.Run("back");
+
+                // After the map's warning, too.
+                phone.Run("tap Storgatan 3");
+                Assert.Contains("Resan ligger inte inom godkänt tidsintervall", phone.Run("tap Visa karta"));
+                phone.Run("tap Ok");
+                Assert.Contains("Är du helt säker på att du vill avboka?", phone.Run("toggle Avboka resan"));
+                Assert.Contains("Avboka resan: off", phone.Run("tap Avbryt"));
 
                 var detail = OnMain(() => new TripDetailViewModel());
                 string Ask(double hoursAhead, bool cancelled)
