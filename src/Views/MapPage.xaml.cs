@@ -71,6 +71,7 @@ namespace TelteRex.Views
             try
             {
                 base.OnDisappearing();
+                MessagingCenter.Unsubscribe<object, PositionEventArgs>(this, "NotificationReceived");
 
                 if (CarId != null)
                 {
@@ -126,7 +127,7 @@ namespace TelteRex.Views
                         Position positionPickUp;
                         // Stored coordinates count only when both are above zero. Zero or negative
                         // values send the address (street + "," + city) to geocoding, and the
-                        // first result is used.
+                        // first result is used; with none, the stored coordinates are.
                         if (trip.pickup.latitude > 0 & trip.pickup.longitude > 0)
 
                         {
@@ -135,7 +136,7 @@ namespace TelteRex.Views
                         else
                         {
                             Location location = (await Geocoding.GetLocationsAsync(trip.pickup.street + "," + trip.pickup.city))
-                           ?.FirstOrDefault();
+                           ?.FirstOrDefault() ?? new Location(trip.pickup.latitude, trip.pickup.longitude);
                             positionPickUp = new Position(location.Latitude, location.Longitude);
                         }
                         CustomPin pinPickup = new CustomPin
@@ -161,7 +162,7 @@ namespace TelteRex.Views
                         else
                         {
                             Location location = (await Geocoding.GetLocationsAsync(trip.dropOff.street + "," + trip.dropOff.city))
-                          ?.FirstOrDefault();
+                          ?.FirstOrDefault() ?? new Location(trip.dropOff.latitude, trip.dropOff.longitude);
                             positionDropOff = new Position(location.Latitude, location.Longitude);
                         }
 
@@ -204,7 +205,7 @@ namespace TelteRex.Views
                 // Errors here go to App Center with the key "Type:Method" and the full exception
                 // text. They are not passed to HandleError, so nothing is shown to the user.
                 var errorsAnalyze = new Dictionary<string, string> {
-                                     { MethodBase.GetCurrentMethod().ReflectedType.Name + ":" + MethodBase.GetCurrentMethod().Name,e.ToString() }
+                                     { nameof(MapPage) + ":" + nameof(UpdateMap),e.ToString() }
                                  };
                 AppCenterAnalyze.AnalyzeError(e, errorsAnalyze);
             }

@@ -59,6 +59,7 @@ namespace TelteRex.Views
 		protected async override void OnDisappearing()
 		{
 			base.OnDisappearing();
+			MessagingCenter.Unsubscribe<Object, Models.Positions.PositionEventArgs>(this, "NotificationReceived");
 
 			// This stops only the car whose listening was started when the page appeared.
 			if (CarId != null)
@@ -137,9 +138,12 @@ namespace TelteRex.Views
 				TheMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(location.Latitude, location.Longitude), Distance.FromKilometers(10)));
 			}
 		
-			catch(Exception)
+			catch(Exception e)
 			{
-
+				var errorsAnalyze = new Dictionary<string, string> {
+					{ nameof(MyMap) + ":" + nameof(UpdateMap), e.ToString() }
+				};
+				Analytic.AppCenterAnalyze.AnalyzeError(e, errorsAnalyze);
 			}
 
 		}

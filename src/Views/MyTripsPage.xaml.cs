@@ -38,7 +38,6 @@ namespace TelteRex.Views
 
 		async void Traveler_Tapped(object sender, EventArgs e)
 		{
-				((Traveler)((TappedEventArgs)e).Parameter).givenName = "HEJ";
 				var s = sender as StackLayout;
 				if (s != null)
 				{

@@ -58,7 +58,7 @@ namespace TelteRex.Views
         {
             provider.OnConfigurationCompleted -= Provider_OnConfigurationCompleted;
             base.OnDisappearing();
-            MessagingCenter.Unsubscribe<object>(this, "NotificationReceived");
+            MessagingCenter.Unsubscribe<object, string>(this, "NotificationReceived");
             MessagingCenter.Unsubscribe<object, string>(this, "GenericNotificationReceived");
         }
 

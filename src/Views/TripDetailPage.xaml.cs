@@ -55,16 +55,18 @@ namespace TelteRex.Views
             }
             catch (FeatureNotSupportedException fnsEx)
             {
-                // The dictionary key is built as "Type:Method" from the reflected method, which
-                // identifies where the error was raised in the analytics report.
-                var methodName = System.Reflection.MethodBase.GetCurrentMethod();
-                Dictionary<string, string> properties = new Dictionary<string, string> () { { methodName.ReflectedType.Name + ":" + methodName.Name,  fnsEx.ToString() } };
+                // The dictionary key is built as "Type:Method" from the names (reflection inside an
+                // async method names the compiler's state machine), which identifies where the
+                // error was raised in the analytics report.
+                Dictionary<string, string> properties = new Dictionary<string, string> () { { nameof(TripDetailPage) + ":" + nameof(dPhone_Clicked),  fnsEx.ToString() } };
                 AppCenterAnalyze.AnalyzeError(fnsEx, properties);
                 // Phone Dialer is not supported on this device.
             }
             catch(Exception ex)
             {
                 // Other error has occurred.
+                Dictionary<string, string> properties = new Dictionary<string, string> () { { nameof(TripDetailPage) + ":" + nameof(dPhone_Clicked),  ex.ToString() } };
+                AppCenterAnalyze.AnalyzeError(ex, properties);
             }
         }
 

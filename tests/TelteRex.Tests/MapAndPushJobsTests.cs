@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -141,6 +142,41 @@ namespace TelteRex.Tests
                 await client.StopListenToCar("4812");
 
                 Assert.Equal(1, received);
+            }
+        }
+
+        [Fact]
+        public void AddressesGeocodingDoesNotFindStayOnTheMapsAndAMapWithoutATripIsReported()
+        {
+            using (var phone = LogIn(TripServerFixture.Admin))
+            {
+                var reports = new StringWriter();
+                var standardError = Console.Error;
+                Console.SetError(TextWriter.Synchronized(reports));
+                try
+                {
+                    phone.Run("go MyMap");
+                    phone.Run("back");
+                }
+                finally
+                {
+                    Console.SetError(standardError);
+                }
+
+                // A trip without stored coordinates, whose addresses geocoding does not find.
+                OnMain(() => TelteRex.Platform.AppContext.Instance.MyGlobalTripsViewModel.CurrentTrip = new Trip
+                {
+                    pickup = new Pickup { street = "Okänd väg 1", city = "Ingenstans", description = "Hemma" },
+                    dropOff = new Dropoff { street = "Okänd väg 2", city = "Ingenstans", description = "Borta" },
+                });
+                var map = phone.Run("go MapPage");
+
+                Assert.Contains("[appcenter] error System.NullReferenceException", reports.ToString());
+                Assert.Contains("MyMap:UpdateMap=", reports.ToString());
+                Assert.Contains("pin: Hemma | Okänd väg 1, Ingenstans @", map);
+                Assert.Contains("pin: Borta | Okänd väg 2, Ingenstans @", map);
+                Assert.Contains("map: centre", map);
+                Assert.Empty(phone.Crashes);
             }
         }
 
