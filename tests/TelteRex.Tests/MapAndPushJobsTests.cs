@@ -41,15 +41,6 @@ namespace TelteRex.Tests
 
         private static string Server => EnvironmentSettings.Instance.ActiveEnvironment.ApiEndPointNotification;
 
-        private Phone LogIn(string email)
-        {
-            _server.NewDevice();
-            var phone = _server.StartApp(email);
-            var screen = phone.Run("tap Login");
-            Assert.True(screen.Contains("(//MyTripsPage)"), screen);
-            return phone;
-        }
-
         // The vehicle posts its position, as README shows.
         private static async Task PostPosition(string vehicle, double latitude, double longitude)
         {
@@ -84,7 +75,7 @@ namespace TelteRex.Tests
         public async Task VisaKartaFollowsTheCarUntilTheUserLeavesAndMyMapShowsItsRoute()
         {
             await PostPosition("7351", 59.35, 18.06);
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
                 phone.Run("tap Upphämtad");
                 var map = phone.Run("tap Visa karta");
@@ -126,7 +117,7 @@ namespace TelteRex.Tests
         [Fact]
         public async Task AHubStartedAgainSendsEachPositionOnce()
         {
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
                 var client = new SignalRClient();
                 var received = 0;
@@ -148,7 +139,7 @@ namespace TelteRex.Tests
         [Fact]
         public void AddressesGeocodingDoesNotFindStayOnTheMapsAndAMapWithoutATripIsReported()
         {
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
                 var reports = new StringWriter();
                 var standardError = Console.Error;
@@ -183,7 +174,7 @@ namespace TelteRex.Tests
         [Fact]
         public void MapOnlyInItsTimeWindowForALiveTripWithAFourCharacterCar()
         {
-            using (var phone = LogIn(TripServerFixture.Viewer))
+            using (var phone = _server.LogIn(TripServerFixture.Viewer))
             {
                 var detail = OnMain(() => new TripDetailViewModel());
                 string ShowMap(double pickupMinutes, double dropOffMinutes, string state = "Bokad", string car = "7351")
@@ -219,7 +210,7 @@ namespace TelteRex.Tests
         [Fact]
         public async Task LoginRegistersTheDeviceWithItsTravellersAsTags()
         {
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             using (var http = new HttpClient())
             {
                 var device = ServiceContainer.Resolve<IDeviceInstallationService>().GetDeviceId();
@@ -236,7 +227,7 @@ namespace TelteRex.Tests
         public async Task PushShowsItsPopupOnPushPageAndReloadsTheTrips()
         {
             await _server.SignInAsync(TripServerFixture.Admin);
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
                 Assert.Contains("(nothing yet)", phone.Run("go PushPage"));
                 await _server.TripService.CancelTripAsync(108);
@@ -264,7 +255,7 @@ namespace TelteRex.Tests
         public async Task SilentPushOnlyReloadsTheTrips()
         {
             await _server.SignInAsync(TripServerFixture.Admin);
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
                 await _server.TripService.CancelTripAsync(108);
                 try
@@ -293,7 +284,7 @@ namespace TelteRex.Tests
                 System.Environment.SetEnvironmentVariable("TELTEREX_PLATFORM", "iOS");
                 System.Environment.SetEnvironmentVariable("TELTEREX_APP_VERSION", "2.0.0");
                 System.Environment.SetEnvironmentVariable("TELTEREX_OS_VERSION", "16.0");
-                using (var phone = LogIn(TripServerFixture.Admin))
+                using (var phone = _server.LogIn(TripServerFixture.Admin))
                 {
                     await _server.TripService.CancelTripAsync(108);
                     try

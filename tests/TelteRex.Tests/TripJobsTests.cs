@@ -34,16 +34,6 @@ namespace TelteRex.Tests
             _server = server;
         }
 
-        // A new phone whose user has tapped Login and landed on the upcoming trips.
-        private Phone LogIn(string email)
-        {
-            _server.NewDevice();
-            var phone = _server.StartApp(email);
-            var screen = phone.Run("tap Login");
-            Assert.True(screen.Contains("(//MyTripsPage)"), screen);
-            return phone;
-        }
-
         private static List<string> TripRows(string screen)
         {
             return screen.Split('\n').Where(l => l.Contains("| Från: |")).ToList();
@@ -79,7 +69,7 @@ namespace TelteRex.Tests
         public async Task UpcomingTripsOfTheTravellersAndPullToRefresh()
         {
             await _server.SignInAsync(TripServerFixture.Admin);
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
                 var screen = phone.Screen;
 
@@ -111,7 +101,7 @@ namespace TelteRex.Tests
         [Fact]
         public void TappingATravellerHidesAndShowsTheirTripsOnBothLists()
         {
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
                 var offMain = ChangesOffTheMainThread();
                 var hidden = phone.Run("tap Anna Svensson");
@@ -142,7 +132,7 @@ namespace TelteRex.Tests
         [Fact]
         public void OldTripsAreTheFinishedOnes()
         {
-            using (var phone = LogIn(TripServerFixture.Viewer))
+            using (var phone = _server.LogIn(TripServerFixture.Viewer))
             {
                 var screen = phone.Run("tap Avslutade");
 
@@ -158,7 +148,7 @@ namespace TelteRex.Tests
         [Fact]
         public void FilterShowsTheMatchingTripsAndItsSummaryThenClears()
         {
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
                 var offMain = ChangesOffTheMainThread();
                 var all = TripRows(phone.Screen).Count;
@@ -192,7 +182,7 @@ namespace TelteRex.Tests
         [Fact]
         public void TappingATripShowsItsDetails()
         {
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
                 // The card: date | traveller | icon | state | Från: | street | time | Till: | street | time.
                 var card = Row(phone.Screen, "Solnavägen 1").Split("] ", 2)[1].Split(" | ");
@@ -220,7 +210,7 @@ namespace TelteRex.Tests
         public async Task CancellingAndRebookingATrip()
         {
             await _server.SignInAsync(TripServerFixture.Admin);
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
                 var navigatedOffMain = 0;
                 ((Shell)phone.App.MainPage).Navigating += (sender, e) => navigatedOffMain += Device.IsInvokeRequired ? 1 : 0;
@@ -249,7 +239,7 @@ namespace TelteRex.Tests
         public async Task ServerRefusingTheCancelIsShownAndTheTripStays()
         {
             await _server.SignInAsync(TripServerFixture.Admin);
-            using (var phone = LogIn(TripServerFixture.Viewer))
+            using (var phone = _server.LogIn(TripServerFixture.Viewer))
             {
                 phone.Run("tap Storgatan 3");
                 phone.Run("toggle Avboka resan");
@@ -267,7 +257,7 @@ namespace TelteRex.Tests
         [Fact]
         public void DarkModeRecoloursTheTripCards()
         {
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
                 var light = CardHeaderColors();
                 phone.Run("tap Avslutade");
@@ -291,7 +281,7 @@ namespace TelteRex.Tests
         [Fact]
         public async Task ServerRefusingTheTripsShowsTheErrorAndLogsOut()
         {
-            using (var phone = LogIn(TripServerFixture.Viewer))
+            using (var phone = _server.LogIn(TripServerFixture.Viewer))
             {
                 // The server refuses a token that has run out.
                 var expired = Base64Url("{\"alg\":\"none\"}") + "." + Base64Url("{\"email\":\"" + TripServerFixture.Viewer + "\",\"exp\":"
@@ -400,7 +390,7 @@ namespace TelteRex.Tests
         [Fact]
         public void CancelSwitchWindowsAvbrytAndAfterTheMap()
         {
-            using (var phone = LogIn(TripServerFixture.Admin))
+            using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
                 // Picked up already: the switch is off limits.
                 var started = phone.Run("tap Upphämtad");

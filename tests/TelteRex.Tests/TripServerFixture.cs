@@ -98,6 +98,18 @@ namespace TelteRex.Tests
             return Phone.Start();
         }
 
+        /// <summary>
+        /// A new phone whose user has tapped Login and landed on the upcoming trips.
+        /// </summary>
+        public Phone LogIn(string email)
+        {
+            NewDevice();
+            var phone = StartApp(email);
+            var screen = phone.Run("tap Login");
+            Assert.True(screen.Contains("(//MyTripsPage)"), screen);
+            return phone;
+        }
+
         public void Dispose()
         {
             _server.StopAsync().GetAwaiter().GetResult();
