@@ -141,9 +141,9 @@ namespace TelteRex
             {
                 // The key names the class and method, for example "App:SetupAuthenticationClient",
                 // and the value holds the full exception text.
-                var aClass = MethodBase.GetCurrentMethod();
+                var method = MethodBase.GetCurrentMethod();
                 var properties = new Dictionary<string, string> {
-                    { aClass.ReflectedType.Name + ":" + aClass.Name, ex.ToString() },
+                    { method.ReflectedType.Name + ":" + method.Name, ex.ToString() },
                 };
                 AppCenterAnalyze.AnalyzeError(ex, properties);
                 return false;
@@ -173,29 +173,22 @@ namespace TelteRex
 
         private void InitiateViewModels()
         {
-            MyTripsViewModel myTripsViewModel = new MyTripsViewModel();
-            AppContext.Instance.MyGlobalTripsViewModel = myTripsViewModel;
+            AppContext.Instance.MyGlobalTripsViewModel = new MyTripsViewModel();
             
 
-            SignalRViewModel signalRViewModel = new SignalRViewModel();
-            AppContext.Instance.signalRViewModel = signalRViewModel;
+            AppContext.Instance.signalRViewModel = new SignalRViewModel();
 
 
 
-            NotificationViewModel notificationViewModel = new NotificationViewModel();
-            AppContext.Instance.notificationViewModel = notificationViewModel;
+            AppContext.Instance.notificationViewModel = new NotificationViewModel();
 
-            AdminTravelersViewModel adminTravelersViewModel = new AdminTravelersViewModel();
-            AppContext.Instance.adminTravelersViewModel = adminTravelersViewModel;
+            AppContext.Instance.adminTravelersViewModel = new AdminTravelersViewModel();
             
-            TestSettingsViewModel testSettingsViewModel = new TestSettingsViewModel();
-
-            AppContext.Instance.TestSettingsGlobalViewModel = testSettingsViewModel;
+            AppContext.Instance.TestSettingsGlobalViewModel = new TestSettingsViewModel();
 
 
 
-            SettingsViewModel settingsViewModel = new SettingsViewModel();
-            AppContext.Instance.settingsViewModel = settingsViewModel;
+            AppContext.Instance.settingsViewModel = new SettingsViewModel();
         }
 
         protected override async void OnStart()
@@ -330,9 +323,9 @@ namespace TelteRex
             }
             catch (Exception ex)
             {
-                var aClass = MethodBase.GetCurrentMethod();
+                var method = MethodBase.GetCurrentMethod();
                 var properties = new Dictionary<string, string> {
-                    { aClass.ReflectedType.Name + ":" + aClass.Name, ex.ToString() },
+                    { method.ReflectedType.Name + ":" + method.Name, ex.ToString() },
                 };
                 AppCenterAnalyze.AnalyzeError(ex, properties);
             }

@@ -135,9 +135,9 @@ namespace TelteRex
                 // MethodBase.GetCurrentMethod inside an async method names the compiler-built
                 // state machine method, so the key here may read "MoveNext" rather than the
                 // handler's own name.
-                var endClass = MethodBase.GetCurrentMethod();
+                var method = MethodBase.GetCurrentMethod();
                 var parameters = new Dictionary<string, string>{
-                    { endClass.ReflectedType.Name + ":" + endClass.Name, ex.ToString() 
+                    { method.ReflectedType.Name + ":" + method.Name, ex.ToString() 
                     }
                     };
                 AppCenterAnalyze.AnalyzeError(ex, parameters);
@@ -157,9 +157,9 @@ namespace TelteRex
             }
             catch (Exception ex)
             {
-                var endClass = MethodBase.GetCurrentMethod();
+                var method = MethodBase.GetCurrentMethod();
                 var parameters = new Dictionary<string, string>{
-                    { endClass.ReflectedType.Name + ":" + endClass.Name, ex.ToString()
+                    { method.ReflectedType.Name + ":" + method.Name, ex.ToString()
                     }
                     };
                 AppCenterAnalyze.AnalyzeError(ex, parameters);
@@ -177,8 +177,8 @@ namespace TelteRex
             }
             catch (Exception ex)
             {
-                var endClass = MethodBase.GetCurrentMethod();
-                var parameters = new Dictionary<string, string>{{ endClass.ReflectedType.Name + ":" + endClass.Name, ex.ToString() 
+                var method = MethodBase.GetCurrentMethod();
+                var parameters = new Dictionary<string, string>{{ method.ReflectedType.Name + ":" + method.Name, ex.ToString() 
             }
                     };
                 AppCenterAnalyze.AnalyzeError(ex, parameters);
@@ -196,9 +196,9 @@ namespace TelteRex
             }
             catch (Exception ex)
             {
-                var endClass = MethodBase.GetCurrentMethod();
+                var method = MethodBase.GetCurrentMethod();
                 var parameters = new Dictionary<string, string>{
-                    {  endClass.ReflectedType.Name+":"+ endClass.Name, ex.ToString()
+                    {  method.ReflectedType.Name+":"+ method.Name, ex.ToString()
                     }
                     };
                 AppCenterAnalyze.AnalyzeError(ex, parameters);
@@ -219,9 +219,9 @@ namespace TelteRex
             {
                 // Failures are reported here and not rethrown, so the menu handlers' own catch
                 // blocks normally see nothing from the browser call.
-                var endClass = MethodBase.GetCurrentMethod();
+                var method = MethodBase.GetCurrentMethod();
                 var parameters = new Dictionary<string, string>{
-                    { endClass.ReflectedType.Name + ":" + endClass.Name, ex.ToString()
+                    { method.ReflectedType.Name + ":" + method.Name, ex.ToString()
                     }
                     };
                 AppCenterAnalyze.AnalyzeError(ex, parameters);

@@ -1,5 +1,5 @@
-// The first commit's files import these namespaces, though nothing of theirs lives there. A C#
-// namespace exists only once a type is declared in it, so each holds one empty marker.
+// Files import these namespaces, though nothing of theirs lives there. A C# namespace exists only
+// once a type is declared in it, so each holds one empty marker.
 
 namespace TelteRex.Pages { internal static class NamespaceMarker { } }
 

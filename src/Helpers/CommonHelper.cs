@@ -85,7 +85,7 @@ namespace TelteRex.Helpers
         /// <summary>
         /// Escapes an e-mail address for a query string, so that "+" and "@" arrive as typed.
         /// </summary>
-        public static string checkUri(string email)
+        public static string EscapeEmail(string email)
         {
             return Uri.EscapeDataString(email ?? string.Empty);
         }

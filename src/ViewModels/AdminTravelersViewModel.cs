@@ -337,7 +337,7 @@ namespace TelteRex.ViewModels
         {
             try
             {
-                var result = await _administrationService.UpdateUserPhoneAsync(Token, CurrentUser.Id);
+                var result = await _administrationService.ResetUserPhoneAsync(Token, CurrentUser.Id);
                 var message = result == "ok" ? "Telefonnumret är nollställt" : "Telefonnumret kunde inte nollställas";
                 await Application.Current.MainPage.DisplayAlert("Info", message, "ok");
             }

@@ -1279,7 +1279,7 @@ namespace TelteRex.ViewModels
             {
                 if (TelteRex.Platform.AppContext.Instance.Platform.GetName() == "ios")
                 {
-                    var convert = JsonConvert.DeserializeObject<IosConvertObjectject>(msg);
+                    var convert = JsonConvert.DeserializeObject<IosConvertObject>(msg);
                     // Only the "tripontheway" event records the trip id and state in CurrentTrip,
                     // stamped with the local receive time. Any other event clears CurrentTrip.
                     if (convert.aps._event.name.ToLower() == "tripontheway")
@@ -1343,7 +1343,7 @@ namespace TelteRex.ViewModels
             {
                 if (TelteRex.Platform.AppContext.Instance.Platform.GetName() == "ios")
                 {
-                    var notification = JsonConvert.DeserializeObject<IosConvertObjectject>(msg);
+                    var notification = JsonConvert.DeserializeObject<IosConvertObject>(msg);
                     var type = notification.aps._event.name;
 
                     CurrentTrip = null;

@@ -114,7 +114,7 @@ namespace TelteRex.ViewModels
               
                 if (TelteRex.Platform.AppContext.Instance.Platform.GetName() == "ios")
                 {
-                var pushObj = JsonConvert.DeserializeObject<IosConvertObjectject>(msg);
+                var pushObj = JsonConvert.DeserializeObject<IosConvertObject>(msg);
                   await Task.Run(async () =>
                 {
                 
@@ -205,7 +205,7 @@ namespace TelteRex.ViewModels
         /// <summary>
         /// iOS counterpart: title and message come from the aps section, with the same defaults.
         /// </summary>
-        private PopupPage GetPopup(IosConvertObjectject pushObj)
+        private PopupPage GetPopup(IosConvertObject pushObj)
         {
             string header = "Titel";
             string message = "Meddelande";
@@ -248,7 +248,7 @@ namespace TelteRex.ViewModels
         /// Popup failures are logged rather than thrown because this runs inside Task.Run from a
         /// message handler.
         /// </summary>
-        public async Task PopUpConfirmation(IosConvertObjectject pushObj)
+        public async Task PopUpConfirmation(IosConvertObject pushObj)
         {
             try
             {

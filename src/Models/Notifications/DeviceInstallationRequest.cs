@@ -17,7 +17,7 @@ namespace TelteRex.Models.Notifications
     /// <summary>
     /// An iOS push message as the phone hands it over: its "aps" part.
     /// </summary>
-    public class IosConvertObjectject
+    public class IosConvertObject
     {
         public Aps aps { get; set; }
     }

@@ -56,19 +56,19 @@ namespace TelteRex.Services.Administration
         {
             try
             {
-                var tempEmail = Helpers.CommonHelper.checkUri(email);
+                var tempEmail = Helpers.CommonHelper.EscapeEmail(email);
 
                 // Plain string concatenation here, unlike the UriBuilder calls elsewhere, so the
                 // endpoint must end with a slash.
                 var url = EnvironmentSettings.Instance.ActiveEnvironment.ApiEndPointAuthorization + "users?email=" + tempEmail;
 
-                List<User> async = await RequestProvider.RequestProvider.Instance.GetAsync<List<User>>(url, token);
+                List<User> users = await RequestProvider.RequestProvider.Instance.GetAsync<List<User>>(url, token);
 
                 // Only an exact single match counts. Zero matches, several matches or a null list
                 // all return null.
-                if (async != null && async.Count == 1)
+                if (users != null && users.Count == 1)
                 {
-                    foreach (User user in async)
+                    foreach (User user in users)
                     {
                         return user;
                     }
@@ -159,9 +159,7 @@ namespace TelteRex.Services.Administration
 
                 var arg = JsonConvert.SerializeObject(permissions, Formatting.None, settings);
 
-                string result = await RequestProvider.RequestProvider.Instance.PostAsync<string>(uri, arg, token);
-
-                return result;
+                return await RequestProvider.RequestProvider.Instance.PostAsync<string>(uri, arg, token);
             }
             catch (Exception e)
             {
@@ -236,9 +234,7 @@ namespace TelteRex.Services.Administration
 
                 var arg = JsonConvert.SerializeObject(user, Formatting.None, settings);
 
-                UserPayloadAdd result = await RequestProvider.RequestProvider.Instance.PutAsync<UserPayloadAdd>(uri, arg, token);
-
-                return result;
+                return await RequestProvider.RequestProvider.Instance.PutAsync<UserPayloadAdd>(uri, arg, token);
             }
             catch (Exception e)
             {
@@ -247,10 +243,9 @@ namespace TelteRex.Services.Administration
         }
 
         /// <summary>
-        /// Sends a DELETE to ResetPhoneNumber, even though the method is named Update. A null
-        /// result becomes an empty string.
+        /// Sends a DELETE to ResetPhoneNumber. A null result becomes an empty string.
         /// </summary>
-        public async Task<string> UpdateUserPhoneAsync(string token, int userId)
+        public async Task<string> ResetUserPhoneAsync(string token, int userId)
         {
             try
             {

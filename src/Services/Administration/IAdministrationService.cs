@@ -20,10 +20,10 @@ namespace TelteRex.Services.Administration
         Task<UserPayloadAdd> AddUserAsync(string token, UserPayloadAdd user, PermissionPayloadSend permissons);
         Task<PermissionOrganization> GetPermissionOrganizationAsync(string token);
         /// <summary>
-        /// Removing a user and updating a phone return plain strings, not models.
+        /// Removing a user and resetting a phone return plain strings, not models.
         /// </summary>
         Task<string> RemoveUserAsync(string token, int userId, int organizationId);
         Task<UserPayloadAdd> UpdateUserAsync(string token, UserPayloadAdd user);
-        Task<string> UpdateUserPhoneAsync(string token, int userId);
+        Task<string> ResetUserPhoneAsync(string token, int userId);
     }
 }

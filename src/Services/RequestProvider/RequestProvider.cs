@@ -134,9 +134,9 @@ namespace TelteRex.Services.RequestProvider
             }
             catch (Exception ex)
             {
-                MethodBase m = MethodInfo.GetCurrentMethod();
+                MethodBase method = MethodInfo.GetCurrentMethod();
                 var properties = new Dictionary<string, string> {
-                        { m.ReflectedType.Name + ":" + m.Name, ex.ToString() }
+                        { method.ReflectedType.Name + ":" + method.Name, ex.ToString() }
                    };
                 AppCenterAnalyze.AnalyzeError(ex,properties);
                 return ex.ToString();
@@ -159,9 +159,9 @@ namespace TelteRex.Services.RequestProvider
                 catch (Exception ex)
                 {
 
-                    MethodBase m = MethodInfo.GetCurrentMethod();
+                    MethodBase method = MethodInfo.GetCurrentMethod();
                     var properties = new Dictionary<string, string> {
-                        { m.ReflectedType.Name + ":" + m.Name, ex.ToString() }
+                        { method.ReflectedType.Name + ":" + method.Name, ex.ToString() }
                    };
                     AppCenterAnalyze.AnalyzeError(ex,properties);
                     return ex.ToString();
@@ -194,9 +194,9 @@ namespace TelteRex.Services.RequestProvider
                 catch (Exception ex)
                 {
 
-                    MethodBase m = MethodInfo.GetCurrentMethod();
+                    MethodBase method = MethodInfo.GetCurrentMethod();
                     var properties = new Dictionary<string, string> {
-                        { m.ReflectedType.Name + ":" + m.Name, ex.ToString() }
+                        { method.ReflectedType.Name + ":" + method.Name, ex.ToString() }
                    };
                     AppCenterAnalyze.AnalyzeError(ex,properties);
                     return default;

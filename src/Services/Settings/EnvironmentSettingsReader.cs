@@ -105,9 +105,7 @@ namespace TelteRex.Services.Settings
             string loadEnviroment = currentEnvironment ?? defaultEnviroment;
 
             // An unknown saved id falls back to FT; if FT is also missing, First throws.
-            var selectedEnviroment = envSettings.Environments.FirstOrDefault(env => env.Id == loadEnviroment) ?? envSettings.Environments.First(env => env.Id == defaultEnviroment);
-
-            return selectedEnviroment;
+            return envSettings.Environments.FirstOrDefault(env => env.Id == loadEnviroment) ?? envSettings.Environments.First(env => env.Id == defaultEnviroment);
         }
 
         private static string GetUserSettingsCurrentEnviroment()

@@ -100,9 +100,9 @@ namespace TelteRex.Services.SignalR
             }
             catch (Exception ex)
             {
-                MethodBase m = MethodInfo.GetCurrentMethod();
+                MethodBase method = MethodInfo.GetCurrentMethod();
                 var properties = new Dictionary<string, string> {
-                        { m.ReflectedType.Name + ":" + m.Name, ex.ToString() }
+                        { method.ReflectedType.Name + ":" + method.Name, ex.ToString() }
                    };
                 AppCenterAnalyze.AnalyzeError(ex,properties);
                 // Failures are reported and turned into false so callers can decide whether to
@@ -115,9 +115,8 @@ namespace TelteRex.Services.SignalR
         {
             try
             {
-                var other =
+                var vehiclePosition =
                        await digorHub.InvokeAsync<NorvaniaVehiclePosition>("GetLatestPositionById", vehicleId);
-                var vehiclePosition = other;
                 if (vehiclePosition != null)
                 {
                     // Only positions with both coordinates above zero are raised; a zero or
@@ -166,9 +165,9 @@ namespace TelteRex.Services.SignalR
                 }
                 catch (Exception e2)
                 {
-                    MethodBase m = MethodInfo.GetCurrentMethod();
+                    MethodBase method = MethodInfo.GetCurrentMethod();
                     var properties = new Dictionary<string, string> {
-                        { m.ReflectedType.Name + ":" + m.Name, e2.ToString() }
+                        { method.ReflectedType.Name + ":" + method.Name, e2.ToString() }
                    };
                     AppCenterAnalyze.AnalyzeError(e2,properties);
                 }
@@ -201,9 +200,9 @@ namespace TelteRex.Services.SignalR
                 }
                 catch (Exception e2)
                 {
-                    MethodBase m = MethodInfo.GetCurrentMethod();
+                    MethodBase method = MethodInfo.GetCurrentMethod();
                     var properties = new Dictionary<string, string> {
-                        { m.ReflectedType.Name + ":" + m.Name, e2.ToString() }
+                        { method.ReflectedType.Name + ":" + method.Name, e2.ToString() }
                    };
                     AppCenterAnalyze.AnalyzeError(e2,properties);
                 }
@@ -248,9 +247,9 @@ namespace TelteRex.Services.SignalR
 
             catch (Exception ex)
             {
-                MethodBase m = MethodInfo.GetCurrentMethod();
+                MethodBase method = MethodInfo.GetCurrentMethod();
                 var properties = new Dictionary<string, string> {
-                        { m.ReflectedType.Name + ":" + m.Name, ex.ToString() }
+                        { method.ReflectedType.Name + ":" + method.Name, ex.ToString() }
                    };
                 // Silent login failures go to Crashes directly instead of through
                 // AppCenterAnalyze.
@@ -272,9 +271,9 @@ namespace TelteRex.Services.SignalR
             }
             catch (Exception ex)
             {
-                MethodBase m = MethodInfo.GetCurrentMethod();
+                MethodBase method = MethodInfo.GetCurrentMethod();
                 var properties = new Dictionary<string, string> {
-                        { m.ReflectedType.Name + ":" + m.Name, ex.ToString() }
+                        { method.ReflectedType.Name + ":" + method.Name, ex.ToString() }
                    };
                 AppCenterAnalyze.AnalyzeError(ex,properties);
 

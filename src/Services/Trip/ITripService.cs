@@ -7,7 +7,7 @@ namespace TelteRex.Services.Trip
 {
     public interface ITripService
     {
-        Task<Models.Trips.Trip> GetTripAsync(int travelerId);
+        Task<Models.Trips.Trip> GetTripAsync(int tripId);
         /// <summary>
         /// Takes a day count; GetOldTripsAsync takes only the travellers.
         /// </summary>

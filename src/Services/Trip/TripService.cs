@@ -24,12 +24,9 @@ namespace TelteRex.Services.Trip
 
         private static string BaseUri => EnvironmentSettings.Instance.ActiveEnvironment.ApiEndPointAuthorization;
 
-        /// <summary>
-        /// Called with a trip id, although the parameter is named travelerId.
-        /// </summary>
-        public async Task<Models.Trips.Trip> GetTripAsync(int travelerId)
+        public async Task<Models.Trips.Trip> GetTripAsync(int tripId)
         {
-            return await _tripApiClient.GetAsync<Models.Trips.Trip>(BaseUri, $"{TripsEndPoint}/{travelerId}");
+            return await _tripApiClient.GetAsync<Models.Trips.Trip>(BaseUri, $"{TripsEndPoint}/{tripId}");
         }
 
         /// <summary>
