@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.AppCenter's AppCenter: Start only remembers that App Center was started
-// (IsStarted, for the phone stand-in and tests to read); nothing is sent anywhere.
+// (IsStarted); nothing is sent anywhere.
 using System;
 
 namespace Microsoft.AppCenter

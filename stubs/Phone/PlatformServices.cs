@@ -180,7 +180,7 @@ namespace PhoneStandIn
     {
         public override Size PixelScreenSize => new Size(1080, 2340);
 
-        public override Size ScaledScreenSize => new Size(1080 / ScalingFactor, 2340 / ScalingFactor);
+        public override Size ScaledScreenSize => new Size(PixelScreenSize.Width / ScalingFactor, PixelScreenSize.Height / ScalingFactor);
 
         public override double ScalingFactor => 2.625;
     }

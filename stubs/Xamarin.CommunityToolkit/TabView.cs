@@ -31,7 +31,7 @@ namespace Xamarin.CommunityToolkit.UI.Views
             BindableProperty.Create(nameof(TabStripPlacement), typeof(TabStripPlacement), typeof(TabView), TabStripPlacement.Top, propertyChanged: OnLayoutChanged);
 
         public static readonly BindableProperty TabStripBackgroundViewProperty =
-            BindableProperty.Create(nameof(TabStripBackgroundView), typeof(View), typeof(TabView), propertyChanged: OnTabsChanged);
+            BindableProperty.Create(nameof(TabStripBackgroundView), typeof(View), typeof(TabView), propertyChanged: OnTabStripBackgroundViewChanged);
 
         private readonly Grid _root = new Grid { RowSpacing = 0 };
         private readonly Grid _strip = new Grid { ColumnSpacing = 0 };
@@ -186,7 +186,7 @@ namespace Xamarin.CommunityToolkit.UI.Views
             ((TabView)bindable).UpdateLayout();
         }
 
-        private static void OnTabsChanged(BindableObject bindable, object oldValue, object newValue)
+        private static void OnTabStripBackgroundViewChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var tabView = (TabView)bindable;
             if (oldValue is View oldView)

@@ -1,5 +1,5 @@
-// Stand-in for the namespace Xamarin.CommunityToolkit.Extensions, which some page files import;
-// nothing in it is used, and a namespace exists only with a type in it.
+// Stand-in for the namespace Xamarin.CommunityToolkit.Extensions of the toolkit; nothing in it is
+// used, and a namespace exists only with a type in it.
 namespace Xamarin.CommunityToolkit.Extensions
 {
     public static class ToolkitExtensions

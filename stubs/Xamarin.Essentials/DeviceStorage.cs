@@ -145,8 +145,7 @@ namespace Xamarin.Essentials
         // half a file.
         private static void Save(StorageFile file)
         {
-            var folder = DataFolder;
-            Directory.CreateDirectory(folder);
+            Directory.CreateDirectory(DataFolder);
 
             var path = FilePath;
             var temporaryPath = path + ".tmp";

@@ -23,7 +23,7 @@ using static TelteRex.Tests.PhoneScreens;
 namespace TelteRex.Tests
 {
     /// <summary>
-    /// The live car map and the push jobs (issue 7) in the phone stand-in against the trip server
+    /// The live car map and the push jobs in the phone stand-in against the trip server
     /// stand-in: the map following a posted position, MyMap, push registration, a push's popup and
     /// reload, PushPage and SignalRTest; then the rules they rest on.
     /// </summary>

@@ -10,7 +10,7 @@ namespace TelteRex.Tests
 {
     /// <summary>
     /// The flyout menu and its extras, the tabbed trips page, the infinite-scroll trips page, the
-    /// full-page filter and the test tab page (issue 8) in the phone stand-in against the trip
+    /// full-page filter and the test tab page in the phone stand-in against the trip
     /// server stand-in.
     /// </summary>
     [Collection("Trip server")]

@@ -21,7 +21,7 @@ namespace TelteRex.Tests
 {
     /// <summary>
     /// The sign-in jobs from the login page: log in, silent log-in, token renewal, forgot password,
-    /// the update gate, the tester's ways in, log out, sleep and resume (issue 5).
+    /// the update gate, the tester's ways in, log out, sleep and resume.
     /// </summary>
     [Collection("Trip server")]
     public class SignInTests

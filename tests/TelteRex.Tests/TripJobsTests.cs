@@ -20,8 +20,8 @@ using static TelteRex.Tests.PhoneScreens;
 namespace TelteRex.Tests
 {
     /// <summary>
-    /// The trip jobs (issue 6) in the phone stand-in against the trip server stand-in: the upcoming
-    /// and old trips, showing and hiding a traveller, the filter, a trip's details, cancelling and
+    /// The trip jobs in the phone stand-in against the trip server stand-in: the upcoming and old
+    /// trips, showing and hiding a traveller, the filter, a trip's details, cancelling and
     /// rebooking, dark mode and a failed load; then the rules they rest on.
     /// </summary>
     [Collection("Trip server")]
@@ -212,8 +212,8 @@ namespace TelteRex.Tests
             await _server.SignInAsync(TripServerFixture.Admin);
             using (var phone = _server.LogIn(TripServerFixture.Admin))
             {
-                var navigatedOffMain = 0;
-                ((Shell)phone.App.MainPage).Navigating += (sender, e) => navigatedOffMain += Device.IsInvokeRequired ? 1 : 0;
+                var navigatingOffMain = 0;
+                ((Shell)phone.App.MainPage).Navigating += (sender, e) => navigatingOffMain += Device.IsInvokeRequired ? 1 : 0;
                 phone.Run("tap Storgatan 3");
                 var asked = phone.Run("toggle Avboka resan");
                 var listAfterCancel = Until(phone, "tap Ja!", s => s.Contains("  (//MyTripsPage)\n") && Row(s, "Storgatan 3").Contains("Avbokad"));
@@ -230,7 +230,7 @@ namespace TelteRex.Tests
                 Assert.Contains("boka på resan igen?", askedAgain);
                 Assert.Contains("| Bokad |", Row(listAfterRebook, "Storgatan 3"));
                 Assert.False(rebooked.isCancelled);
-                Assert.Equal(0, navigatedOffMain);
+                Assert.Equal(0, navigatingOffMain);
                 Assert.Empty(phone.Crashes);
             }
         }
