@@ -241,7 +241,6 @@ namespace TelteRex.ViewModels
 
                         AppContext.Instance.MyGlobalTripsViewModel.AllTravelers = travelers;
                         AppContext.Instance.MyGlobalTripsViewModel.IsInitialized = false;
-                        TestSettingsViewModel tVm = AppContext.Instance.TestSettingsGlobalViewModel;
 
                         var expireInHours = 6;
                         await TempStorage.StoreTravelers(travelers, expireInHours);
@@ -390,12 +389,12 @@ namespace TelteRex.ViewModels
                                                     .ExecuteAsync();
                 return result;
             }
-            catch (MsalException sm)
+            catch (MsalException ex)
             {
-                if (sm.Message != null && sm.Message.Contains("AADB2C90091"))
+                if (ex.Message != null && ex.Message.Contains("AADB2C90091"))
                 {
-                    // "throw sm" resets the stack trace of the original exception.
-                    throw sm;
+                    // "throw ex" resets the stack trace of the original exception.
+                    throw ex;
                 }
             }
             catch (Exception e)

@@ -65,13 +65,13 @@ namespace TelteRex.ViewModels
                     };
                     Analytic.AppCenterAnalyze.AnalyzeError(e, properties);
                 }
-                var account = await App.AuthenticationClient.GetAccountsAsync();
+                var remainingAccounts = await App.AuthenticationClient.GetAccountsAsync();
                 // The UI is flagged as logged out even when some accounts could not be removed.
                 AppContext.Instance.settingsViewModel.ShowLogin = true;
                 AppContext.Instance.settingsViewModel.IsUserLoggedIn = false;
                 // Both branches go to the login page; the remaining account count does not change
                 // where the user lands.
-                if (account.Count() >= 1)
+                if (remainingAccounts.Count() >= 1)
                 {
                     await Shell.Current.GoToAsync($"//{nameof(LoginPage)}");
                 }

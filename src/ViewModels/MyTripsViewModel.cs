@@ -116,7 +116,6 @@ namespace TelteRex.ViewModels
             // model.
             Application.Current.RequestedThemeChanged += Current_RequestedThemeChanged;
             var properties = Application.Current.Properties;
-            var test2 = App.Current.RequestedTheme;
 
             IsFiltering = false;
 
@@ -125,7 +124,7 @@ namespace TelteRex.ViewModels
             // The tabbed trips page's views bind Trips and OldTrips: they show the same lists.
             Trips = FilteredTrips;
             OldTrips = FilteredOldTrips;
-            trips = new List<Trip>(); ;        // All trips
+            trips = new List<Trip>();        // All trips
             oldTrips = new List<Trip>();     // All old trips
             // The trip service is taken from the platform's service provider. If it is not
             // registered, the loads fail and take the error and logout path.
@@ -167,8 +166,8 @@ namespace TelteRex.ViewModels
             // trips always ends the session, whichever exception type was caught.
             if (hasError)
             {
-                LogoutViewModel _logutServive = new LogoutViewModel();
-                await _logutServive.LogOut();
+                LogoutViewModel logoutViewModel = new LogoutViewModel();
+                await logoutViewModel.LogOut();
             }
         }
         private async Task LoadOldTrips()
@@ -176,7 +175,7 @@ namespace TelteRex.ViewModels
             try
             {
                 UserDialogs.Instance.ShowLoading("Uppdaterar...");
-                var dummy = await TempStorage.GetAccessToken();
+                await TempStorage.GetAccessToken();
 
                 var getTrips = await _tripService.GetOldTripsAsync(Travelers.ToList());
                 var newTrips = TripHelper.SetTrips(getTrips, Travelers.ToList(), true);
@@ -280,8 +279,6 @@ namespace TelteRex.ViewModels
         {
             try
             {
-                var tmpTravelers = new List<Traveler>();
-
                 var tmpAllTravelers = AllTravelers;
                 Travelers.Clear();
 
@@ -527,13 +524,13 @@ namespace TelteRex.ViewModels
         {
             // The switch scale is a string bound from XAML: 1.8 on every platform except iOS,
             // which uses 1.0.
-            string xx = "1.8";
+            string switchScaleValue = "1.8";
             if (Device.RuntimePlatform == Device.iOS)
             {
-                xx = "1.0";
+                switchScaleValue = "1.0";
             }
 
-            SwitchScale = xx;
+            SwitchScale = switchScaleValue;
         }
         public string SwitchScale
         {
@@ -737,7 +734,7 @@ namespace TelteRex.ViewModels
                     // DayOfWeek counts Sunday as 0. Sunday is remapped to 7, so the values run
                     // Monday = 1 to Sunday = 7, matching the numbers stored in daysToFilter. A
                     // Sunday pickup gives 7, a Wednesday gives 3.
-                    int dayOfWeek = trip.pickupDateTime.DayOfWeek == 0 ? 7 : (int)trip.pickupDateTime.DayOfWeek; //Need to change start day to monday
+                    int dayOfWeek = trip.pickupDateTime.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)trip.pickupDateTime.DayOfWeek; //Need to change start day to monday
                     // An empty day list means every weekday passes. When daysToFilter is null, the
                     // first test fails and the Count check below is reached.
                     if (daysToFilter != null && daysToFilter.Contains(dayOfWeek))
@@ -817,9 +814,6 @@ namespace TelteRex.ViewModels
                     {
                         isTimeOk = true;
                     }
-
-                    var timeCompare1 = StartTimeFilter.ToString();
-                    var timeCompare2 = EndTimeFilter.ToString();
 
                     //Compare everything
                     if (isDatesOk && isDaysOk && isWeeksOk && isTimeOk && isAddressOK)
@@ -1203,11 +1197,10 @@ namespace TelteRex.ViewModels
             {
                 IsBusy = true;
                 // The returned value is not used here.
-                var isToggled = await Storage.GetData("istoggled");
+                await Storage.GetData("istoggled");
 
-                var o = Application.Current.RequestedTheme;
-                var istest = IsChangedFromDetails;
-                StyleConstants.SetTripColors(o.ToString());
+                var requestedTheme = Application.Current.RequestedTheme;
+                StyleConstants.SetTripColors(requestedTheme.ToString());
 
                 if (!IsFiltering)
                 {
@@ -1247,8 +1240,8 @@ namespace TelteRex.ViewModels
             UserDialogs.Instance.HideLoading();
             if (hasError)
             {
-                LogoutViewModel _logutServive = new LogoutViewModel();
-                await _logutServive.LogOut();
+                LogoutViewModel logoutViewModel = new LogoutViewModel();
+                await logoutViewModel.LogOut();
             }
         }
 
@@ -1279,14 +1272,14 @@ namespace TelteRex.ViewModels
             {
                 if (TelteRex.Platform.AppContext.Instance.Platform.GetName() == "ios")
                 {
-                    var convert = JsonConvert.DeserializeObject<IosConvertObject>(msg);
+                    var notification = JsonConvert.DeserializeObject<IosConvertObject>(msg);
                     // Only the "tripontheway" event records the trip id and state in CurrentTrip,
                     // stamped with the local receive time. Any other event clears CurrentTrip.
-                    if (convert.aps._event.name.ToLower() == "tripontheway")
+                    if (notification.aps._event.name.ToLower() == "tripontheway")
                     {
                         Trip trip = new Trip();
-                        trip.id = convert.aps._event.data.id;
-                        trip.currentState = convert.aps._event.data.currentState;
+                        trip.id = notification.aps._event.data.id;
+                        trip.currentState = notification.aps._event.data.currentState;
 
                         CurrentTrip = trip;
                         CurrentTrip.lastUpdated = DateTime.Now;
@@ -1311,7 +1304,7 @@ namespace TelteRex.ViewModels
 
                     // The parsed event is not used afterwards, but a malformed payload throws here
                     // before the reload.
-                    var trip = JsonConvert.DeserializeObject<TelteRex.Models.Notifications.Event>(message);
+                    var notificationEvent = JsonConvert.DeserializeObject<TelteRex.Models.Notifications.Event>(message);
 
                     CurrentTrip = null;
                     await LoadTrips(30);

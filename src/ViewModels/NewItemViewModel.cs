@@ -71,10 +71,10 @@ namespace TelteRex.ViewModels
             {
                 // The reported key is "TypeName:MethodName", taken by reflection so the same block
                 // can be pasted into other methods.
-                var x = System.Reflection.MethodBase.GetCurrentMethod();
+                var method = System.Reflection.MethodBase.GetCurrentMethod();
                 System.Collections.Generic.Dictionary<string, string> eventDict = new System.Collections.Generic.Dictionary<string, string>
                 {
-                    { x.ReflectedType.Name + ":" + x.Name, e.ToString() }
+                    { method.ReflectedType.Name + ":" + method.Name, e.ToString() }
                 };
                 Analytic.AppCenterAnalyze.AnalyzeError(e, eventDict);
                
@@ -90,10 +90,10 @@ namespace TelteRex.ViewModels
             }
             catch (Exception e)
             {
-                var x = System.Reflection.MethodBase.GetCurrentMethod();
+                var method = System.Reflection.MethodBase.GetCurrentMethod();
                 System.Collections.Generic.Dictionary<string, string> eventDict = new System.Collections.Generic.Dictionary<string, string>
                 {
-                    { x.ReflectedType.Name + ":" + x.Name, e.ToString() }
+                    { method.ReflectedType.Name + ":" + method.Name, e.ToString() }
                 };
                 Analytic.AppCenterAnalyze.AnalyzeError(e, eventDict);
             }

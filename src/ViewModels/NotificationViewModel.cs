@@ -64,12 +64,12 @@ namespace TelteRex.ViewModels
             try
             {
                 provider.GetDeviceId();
-                List<Traveler> _travelers = TelteRex.Platform.AppContext.Instance.MyGlobalTripsViewModel.AllTravelers;
+                List<Traveler> travelers = TelteRex.Platform.AppContext.Instance.MyGlobalTripsViewModel.AllTravelers;
 
                 List<string> travelersIds = new List<string>();
                 // At most the first 100 travelers are used as tags; any beyond that get no
                 // registration.
-                foreach (Traveler t in _travelers.Take(100).ToList())
+                foreach (Traveler t in travelers.Take(100).ToList())
                 {
                     travelersIds.Add(t.id.ToString());
 
@@ -147,10 +147,10 @@ namespace TelteRex.ViewModels
             }
             catch (Exception e)
             {
-                var x = System.Reflection.MethodBase.GetCurrentMethod();
+                var method = System.Reflection.MethodBase.GetCurrentMethod();
                 System.Collections.Generic.Dictionary<string, string> eventDict = new System.Collections.Generic.Dictionary<string, string>
                 {
-                    { x.ReflectedType.Name + ":" + x.Name, e.ToString() }
+                    { method.ReflectedType.Name + ":" + method.Name, e.ToString() }
                 };
                 Analytic.AppCenterAnalyze.AnalyzeError(e, eventDict);
             }
@@ -176,10 +176,10 @@ namespace TelteRex.ViewModels
             }
             catch (Exception e)
             {
-                var x = System.Reflection.MethodBase.GetCurrentMethod();
+                var method = System.Reflection.MethodBase.GetCurrentMethod();
                 System.Collections.Generic.Dictionary<string, string> eventDict = new System.Collections.Generic.Dictionary<string, string>
                 {
-                    { x.ReflectedType.Name + ":" + x.Name, e.ToString() }
+                    { method.ReflectedType.Name + ":" + method.Name, e.ToString() }
                 };
                 Analytic.AppCenterAnalyze.AnalyzeError(e, eventDict);
             }
@@ -216,10 +216,10 @@ namespace TelteRex.ViewModels
             }
             catch (Exception e)
             {
-                var x = System.Reflection.MethodBase.GetCurrentMethod();
+                var method = System.Reflection.MethodBase.GetCurrentMethod();
                 System.Collections.Generic.Dictionary<string, string> eventDict = new System.Collections.Generic.Dictionary<string, string>
                 {
-                    { x.ReflectedType.Name + ":" + x.Name, e.ToString() }
+                    { method.ReflectedType.Name + ":" + method.Name, e.ToString() }
                 };
                 Analytic.AppCenterAnalyze.AnalyzeError(e, eventDict);
             }
@@ -258,10 +258,10 @@ namespace TelteRex.ViewModels
             }
             catch (Exception e)
             {
-                var x = System.Reflection.MethodBase.GetCurrentMethod();
+                var method = System.Reflection.MethodBase.GetCurrentMethod();
                 System.Collections.Generic.Dictionary<string, string> eventDict = new System.Collections.Generic.Dictionary<string, string>
                 {
-                    { x.ReflectedType.Name + ":" + x.Name, e.ToString() }
+                    { method.ReflectedType.Name + ":" + method.Name, e.ToString() }
                 };
                 Analytic.AppCenterAnalyze.AnalyzeError(e, eventDict);
             }
@@ -278,10 +278,10 @@ namespace TelteRex.ViewModels
             }
             catch (Exception e)
             {
-                var x = System.Reflection.MethodBase.GetCurrentMethod();
+                var method = System.Reflection.MethodBase.GetCurrentMethod();
                 System.Collections.Generic.Dictionary<string, string> eventDict = new System.Collections.Generic.Dictionary<string, string>
                 {
-                    { x.ReflectedType.Name + ":" + x.Name, e.ToString() }
+                    { method.ReflectedType.Name + ":" + method.Name, e.ToString() }
                 };
                 Analytic.AppCenterAnalyze.AnalyzeError(e, eventDict);
             }

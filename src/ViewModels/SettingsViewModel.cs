@@ -45,20 +45,20 @@ namespace TelteRex.ViewModels
         void OnShellNavigated(object sender, ShellNavigatedEventArgs e)
         {
             var currentShellItem = shell.CurrentItem.CurrentItem;
-            var currentPage = ((IShellSectionController)currentShellItem).PresentedPage;
+            var presentedPage = ((IShellSectionController)currentShellItem).PresentedPage;
 
-            var currentPageName = "";
+            var previousPageName = "";
             if (CurrentPage != null)
             {
-                currentPageName = CurrentPage.GetType().Name;
+                previousPageName = CurrentPage.GetType().Name;
             }
-            var newPage = currentPage.GetType().Name;
+            var presentedPageName = presentedPage.GetType().Name;
 
             if (CurrentPage != null)
             {
                 // Leaving a Trip page for anything other than a Trip or Map page resets the trips
                 // view model so it reloads on return.
-                if (currentPageName.Contains("Trip") && !newPage.Contains("Trip") && !newPage.Contains("Map"))
+                if (previousPageName.Contains("Trip") && !presentedPageName.Contains("Trip") && !presentedPageName.Contains("Map"))
                 {
                     TelteRex.Platform.AppContext.Instance.MyGlobalTripsViewModel.IsOldInitialized = false;
                     TelteRex.Platform.AppContext.Instance.MyGlobalTripsViewModel.IsInitialized = false;

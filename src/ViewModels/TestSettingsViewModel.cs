@@ -85,10 +85,10 @@ namespace TelteRex.ViewModels
             }
             catch (Exception ex)
             {
-                var x = System.Reflection.MethodBase.GetCurrentMethod();
+                var method = System.Reflection.MethodBase.GetCurrentMethod();
                 System.Collections.Generic.Dictionary<string, string> eventDict = new System.Collections.Generic.Dictionary<string, string>
                 {
-                    { x.ReflectedType.Name + ":" + x.Name, ex.ToString() }
+                    { method.ReflectedType.Name + ":" + method.Name, ex.ToString() }
                 };
                 Analytic.AppCenterAnalyze.AnalyzeError(ex, eventDict);
             }
@@ -215,10 +215,10 @@ namespace TelteRex.ViewModels
             }
             catch (Exception e)
             {
-                var x = System.Reflection.MethodBase.GetCurrentMethod();
+                var method = System.Reflection.MethodBase.GetCurrentMethod();
                 System.Collections.Generic.Dictionary<string, string> eventDict = new System.Collections.Generic.Dictionary<string, string>
                 {
-                    { x.ReflectedType.Name + ":" + x.Name, e.ToString() }
+                    { method.ReflectedType.Name + ":" + method.Name, e.ToString() }
                 };
                 Analytic.AppCenterAnalyze.AnalyzeError(e, eventDict);
             }

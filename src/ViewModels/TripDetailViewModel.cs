@@ -95,10 +95,10 @@ namespace TelteRex.ViewModels
             }
             catch (Exception ex)
             {
-                MethodBase m = MethodInfo.GetCurrentMethod();
+                MethodBase method = MethodInfo.GetCurrentMethod();
                 var properties = new Dictionary<string, string>
                  {
-                        { m.ReflectedType.Name +":"+ m.Name, ex.ToString()}
+                        { method.ReflectedType.Name +":"+ method.Name, ex.ToString()}
                     };
                 AppCenterAnalyze.AnalyzeError(ex, properties);
             }
@@ -180,13 +180,13 @@ namespace TelteRex.ViewModels
             if (trip == null) {
                 return false;
             }
-            DateTime pickupTime = trip.pickupDateTime.AddMinutes(-30);
-            DateTime dropoffTime = trip.dropOffDateTime.AddMinutes(60);
+            DateTime windowStart = trip.pickupDateTime.AddMinutes(-30);
+            DateTime windowEnd = trip.dropOffDateTime.AddMinutes(60);
 
-            bool hasPickupTimePassed = (pickupTime <= DateTime.Now);
-            bool hasDropoffTimePassed = (dropoffTime >= DateTime.Now);
+            bool hasWindowStarted = (windowStart <= DateTime.Now);
+            bool isBeforeWindowEnd = (windowEnd >= DateTime.Now);
 
-            if (hasPickupTimePassed && hasDropoffTimePassed)
+            if (hasWindowStarted && isBeforeWindowEnd)
             {
                 return true;
             }
@@ -416,10 +416,10 @@ namespace TelteRex.ViewModels
             }
             catch (Exception ex)
             {
-                MethodBase m = MethodInfo.GetCurrentMethod();
+                MethodBase method = MethodInfo.GetCurrentMethod();
                 var properties = new Dictionary<string, string>
                  {
-                        { m.ReflectedType.Name +":" + m.Name, ex.ToString()}
+                        { method.ReflectedType.Name +":" + method.Name, ex.ToString()}
                     };
                 AppCenterAnalyze.AnalyzeError(ex, properties);
             }
@@ -502,10 +502,10 @@ namespace TelteRex.ViewModels
             }
             catch (Exception ex)
             {
-                MethodBase m = MethodInfo.GetCurrentMethod();
+                MethodBase method = MethodInfo.GetCurrentMethod();
                 var properties = new Dictionary<string, string>
                  {
-                        { m.ReflectedType.Name +":" + m.Name, ex.ToString()}
+                        { method.ReflectedType.Name +":" + method.Name, ex.ToString()}
                     };
                 AppCenterAnalyze.AnalyzeError(ex, properties);
                 return false;
@@ -674,20 +674,20 @@ namespace TelteRex.ViewModels
                     // an unknown traveller, which fails when the name is built below.
                     Traveler theTraveler = activeTravelers.Find(tr => tr.id == Int32.Parse(travelerId));
                     await TempStorage.GetAccessToken();
-                    var trip1 = await _tripService.GetTripAsync(Int32.Parse(tripId));
-                    trip1.isBooked = !trip1.isCancelled;
+                    var fetchedTrip = await _tripService.GetTripAsync(Int32.Parse(tripId));
+                    fetchedTrip.isBooked = !fetchedTrip.isCancelled;
                     // The state flags are read below for the header colour and the rebook window.
-                    trip1.SetState();
-                    trip1.friendlyDate = trip1.time.ToString("dd MMMM, yyyy");
-                    trip1.pickupTime = trip1.pickupDateTime.Hour.ToString("00") + ":" + trip1.pickupDateTime.Minute.ToString("00");
-                    trip1.dropoffTime = trip1.dropOffDateTime.Hour.ToString("00") + ":" + trip1.dropOffDateTime.Minute.ToString("00");
+                    fetchedTrip.SetState();
+                    fetchedTrip.friendlyDate = fetchedTrip.time.ToString("dd MMMM, yyyy");
+                    fetchedTrip.pickupTime = fetchedTrip.pickupDateTime.Hour.ToString("00") + ":" + fetchedTrip.pickupDateTime.Minute.ToString("00");
+                    fetchedTrip.dropoffTime = fetchedTrip.dropOffDateTime.Hour.ToString("00") + ":" + fetchedTrip.dropOffDateTime.Minute.ToString("00");
 
                     // The displayed ordered time is 15 minutes before pickup, e.g. pickup 08:10
                     // shows 07:55.
-                    DateTime orderedTime = trip1.pickupDateTime.AddMinutes(-15);
-                    trip1.orderedTime = orderedTime.Hour.ToString("00") + ":" + orderedTime.Minute.ToString("00");
+                    DateTime orderedTime = fetchedTrip.pickupDateTime.AddMinutes(-15);
+                    fetchedTrip.orderedTime = orderedTime.Hour.ToString("00") + ":" + orderedTime.Minute.ToString("00");
                     
-                    String samtransShortenedId = trip1.samtransVehicleId;
+                    String samtransShortenedId = fetchedTrip.samtransVehicleId;
 
                     // Drops the first character of vehicle ids longer than two characters for
                     // display, e.g. "A123" shows "123"; the full id is kept for the map.
@@ -696,14 +696,14 @@ namespace TelteRex.ViewModels
                         samtransShortenedId = samtransShortenedId.Substring(1);
                     }
 
-                    trip1.friendlyVehicleId = samtransShortenedId;
-                    trip1.friendlyVehicle = trip1.vehicleTypeName;
-                    if (trip1.friendlyVehicle == null)
+                    fetchedTrip.friendlyVehicleId = samtransShortenedId;
+                    fetchedTrip.friendlyVehicle = fetchedTrip.vehicleTypeName;
+                    if (fetchedTrip.friendlyVehicle == null)
                     {
-                        trip1.friendlyVehicle = "Ej registrerat";
+                        fetchedTrip.friendlyVehicle = "Ej registrerat";
                     }
 
-                    if (trip1.driver != null)
+                    if (fetchedTrip.driver != null)
                     {
                         IsDriverSet = true;
                     }
@@ -712,11 +712,11 @@ namespace TelteRex.ViewModels
                         IsDriverSet = false;
                     }
 
-                    if (trip1.driver != null)
+                    if (fetchedTrip.driver != null)
                     {
                         // A driver name containing "*" marks the driver as made up; other names as
                         // real.
-                        if (trip1.driver.name.Contains("*"))
+                        if (fetchedTrip.driver.name.Contains("*"))
                         {
                             IsMadeUpDriver = true;
                         }
@@ -726,13 +726,13 @@ namespace TelteRex.ViewModels
                         }
                     }
                     
-                    pickup = trip1.pickup;
+                    pickup = fetchedTrip.pickup;
 
-                    dropoff = trip1.dropOff;
+                    dropoff = fetchedTrip.dropOff;
                     theTraveler.friendlyName = theTraveler.givenName + " " + theTraveler.surname;
                     traveler = theTraveler;
 
-                    if (trip1.pickupDateTime < DateTime.Now)
+                    if (fetchedTrip.pickupDateTime < DateTime.Now)
                     {
                         isCanceleingAvailable = false;
                     } else{
@@ -740,16 +740,16 @@ namespace TelteRex.ViewModels
                     }
 
 
-                    isTripCanceled = trip1.isCancelled;
+                    isTripCanceled = fetchedTrip.isCancelled;
 
-                    if (trip1.isStateCancelled || trip1.isStateLateCancelled || trip1.isStateBom)
+                    if (fetchedTrip.isStateCancelled || fetchedTrip.isStateLateCancelled || fetchedTrip.isStateBom)
                     {
                         headerColor = StyleConstants.TripHeaderColorCancel;
 
                         // Cancelled trips count as passed once fewer than three hours remain to
                         // pickup, since rebooking is no longer possible; active trips count as
                         // passed only after pickup.
-                        if (isTripIsRescheduable(trip1))
+                        if (isTripIsRescheduable(fetchedTrip))
                         {
                             timeHasPassed = false;
                             
@@ -763,7 +763,7 @@ namespace TelteRex.ViewModels
                     {
                         headerColor = StyleConstants.TripHeaderColor;
                        
-                        if (trip1.pickupDateTime > DateTime.Now)
+                        if (fetchedTrip.pickupDateTime > DateTime.Now)
                         {
                             timeHasPassed = false;
                             
@@ -776,10 +776,10 @@ namespace TelteRex.ViewModels
                     }
 
                     TravelerViewModel tr = new TravelerViewModel(traveler);
-                    TripHelper.SetTrip(trip1, tr);
+                    TripHelper.SetTrip(fetchedTrip, tr);
                     // Assigned last, after all derived fields, so bindings observe a complete
                     // trip; isTripSet follows so the switch only reacts afterwards.
-                    trip = trip1;
+                    trip = fetchedTrip;
                     isTripSet = true;
                     AppContext.Instance.MyGlobalTripsViewModel.CurrentTrip = trip;
 
@@ -813,20 +813,20 @@ namespace TelteRex.ViewModels
             }
             catch (FeatureNotSupportedException fbnsEx)
             {
-                MethodBase m = MethodInfo.GetCurrentMethod();
+                MethodBase method = MethodInfo.GetCurrentMethod();
                 var properties = new Dictionary<string, string>
                  {
-                        { m.ReflectedType.Name +":"+ m.Name, fbnsEx.ToString()}
+                        { method.ReflectedType.Name +":"+ method.Name, fbnsEx.ToString()}
                     };
                 AppCenterAnalyze.AnalyzeError(fbnsEx, properties);
                 // Email is not supported on this device
             }
             catch (Exception ex)
             {
-                MethodBase m = MethodInfo.GetCurrentMethod();
+                MethodBase method = MethodInfo.GetCurrentMethod();
                 var properties = new Dictionary<string, string>
                  {
-                        { m.ReflectedType.Name +":"+ m.Name, ex.ToString()}
+                        { method.ReflectedType.Name +":"+ method.Name, ex.ToString()}
                     };
                 AppCenterAnalyze.AnalyzeError(ex, properties);
                 // Some other exception occurred
