@@ -65,7 +65,7 @@ namespace TelteRex.Views
 
             // Both date pickers share this handler, and the sender tells which filter bound to
             // set.
-            if ((DatePicker)sender == endDatePicker)
+            if (sender == endDatePicker)
             {
                 _viewModel.EndDateFilter = date;
             }

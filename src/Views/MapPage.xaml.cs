@@ -235,8 +235,7 @@ namespace TelteRex.Views
                             double longi = pos.Longitude;
                             double lati = pos.Latitude;
 
-                            Position position = new Position(lati, longi);
-                            p.Position = position;
+                            p.Position = new Position(lati, longi);
                             // While following the car the view uses a 1 km radius, tighter than
                             // the 10 km view centred on the pickup.
                             customMap.MoveToRegion(MapSpan.FromCenterAndRadius(

@@ -90,13 +90,13 @@ namespace TelteRex.Views
 				Place car = new Place();
 				car.PlaceName ="Bil";
 				car.Address = trip.pickup.street + ", " + trip.pickup.city;				
-				Location locactionPickupCar = new Location();
-				Xamarin.Essentials.Location locationPickupCar = (await Geocoding.GetLocationsAsync(trip.pickup.street + "," + trip.pickup.city))?.FirstOrDefault()
+				Location carLocation = new Location();
+				Xamarin.Essentials.Location geocodedCar = (await Geocoding.GetLocationsAsync(trip.pickup.street + "," + trip.pickup.city))?.FirstOrDefault()
 					?? new Xamarin.Essentials.Location(trip.pickup.latitude, trip.pickup.longitude);
-				locactionPickupCar.lat = (float)locationPickupCar.Latitude;
-				locactionPickupCar.lng = (float)locationPickupCar.Longitude;
-				car.Location = locactionPickupCar;
-				car.Position = new Position(locactionPickupCar.lat, locactionPickupCar.lng);
+				carLocation.lat = (float)geocodedCar.Latitude;
+				carLocation.lng = (float)geocodedCar.Longitude;
+				car.Location = carLocation;
+				car.Position = new Position(carLocation.lat, carLocation.lng);
 
 				// The car starts at the pickup address, with the same position as the pickup pin,
 				// until a live position arrives.
@@ -106,26 +106,26 @@ namespace TelteRex.Views
 				Place pickup = new Place();
 				pickup.PlaceName = trip.pickup.description;
 				pickup.Address = trip.pickup.street + ", " + trip.pickup.city;
-				Location locactionPickup = new Location();
-				Xamarin.Essentials.Location location = (await Geocoding.GetLocationsAsync(trip.pickup.street + "," + trip.pickup.city))?.FirstOrDefault()
+				Location pickupLocation = new Location();
+				Xamarin.Essentials.Location geocodedPickup = (await Geocoding.GetLocationsAsync(trip.pickup.street + "," + trip.pickup.city))?.FirstOrDefault()
 					?? new Xamarin.Essentials.Location(trip.pickup.latitude, trip.pickup.longitude);
-				locactionPickup.lat = (float)location.Latitude;
-				locactionPickup.lng = (float)location.Longitude;
-				pickup.Location = locactionPickup;
-				pickup.Position = new Position(locactionPickup.lat, locactionPickup.lng);
+				pickupLocation.lat = (float)geocodedPickup.Latitude;
+				pickupLocation.lng = (float)geocodedPickup.Longitude;
+				pickup.Location = pickupLocation;
+				pickup.Position = new Position(pickupLocation.lat, pickupLocation.lng);
 
 				placesList.Add(pickup);
 
 				Place dropoff = new Place();
 				dropoff.PlaceName = trip.dropOff.description;
 				dropoff.Address = trip.dropOff.street + ", " + trip.dropOff.city;
-				Location locationDropoff = new Location();
-				Xamarin.Essentials.Location locationDropoff_ = (await Geocoding.GetLocationsAsync(trip.dropOff.street + "," + trip.dropOff.city))?.FirstOrDefault()
+				Location dropoffLocation = new Location();
+				Xamarin.Essentials.Location geocodedDropoff = (await Geocoding.GetLocationsAsync(trip.dropOff.street + "," + trip.dropOff.city))?.FirstOrDefault()
 					?? new Xamarin.Essentials.Location(trip.dropOff.latitude, trip.dropOff.longitude);
-				locationDropoff.lat = (float)locationDropoff_.Latitude;
-				locationDropoff.lng = (float)locationDropoff_.Longitude;
-				dropoff.Location = locationDropoff;
-				dropoff.Position = new Position(locationDropoff.lat, locationDropoff.lng);
+				dropoffLocation.lat = (float)geocodedDropoff.Latitude;
+				dropoffLocation.lng = (float)geocodedDropoff.Longitude;
+				dropoff.Location = dropoffLocation;
+				dropoff.Position = new Position(dropoffLocation.lat, dropoffLocation.lng);
 
 				placesList.Add(dropoff);
 
@@ -135,7 +135,7 @@ namespace TelteRex.Views
 				TheMap.ItemsSource = placesList;
 
 				// Lås på pickup
-				TheMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(location.Latitude, location.Longitude), Distance.FromKilometers(10)));
+				TheMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(geocodedPickup.Latitude, geocodedPickup.Longitude), Distance.FromKilometers(10)));
 			}
 		
 			catch(Exception e)
@@ -176,15 +176,11 @@ namespace TelteRex.Views
 					if (pos.Longitude > 0 && pos.Latitude > 0)
 					{
 
-						double newLng = pin.Position.Longitude;
-						double newLat = pin.Position.Latitude;
-
 						// Get current position and update pin with new Lat and Lng
-						newLng = pos.Longitude;
-						newLat = pos.Latitude;
+						double newLng = pos.Longitude;
+						double newLat = pos.Latitude;
 						 
-						Position position = new Position(newLat, newLng);
-						pin.Position = position;
+						pin.Position = new Position(newLat, newLng);
 
 						// Lås på bil
 						TheMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(newLat, newLng), Distance.FromKilometers(10)));

@@ -3,6 +3,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TelteRex.Models;
 using TelteRex.ViewModels;
+using TelteRex.Styles;
 using Xamarin.Forms.Internals;
 using Trip = TelteRex.Models.Trips.Trip;
 
@@ -73,7 +74,7 @@ namespace TelteRex.Views
             TravelerList.SetBinding(ItemsView.ItemsSourceProperty, "Travelers");
 
             var travelerTemplate = new DataTemplate();
-            var travelerTemplateLoader = new au {
+            var travelerTemplateLoader = new TravelerItemTemplate {
                 parentValues = new object[] { travelerTemplate, TravelerList, travelerPanel, content, this },
                 root = this
             };
@@ -101,7 +102,7 @@ namespace TelteRex.Views
             OldTripList.SetBinding(ListView.RefreshCommandProperty, "RefreshCommandOld");
 
             var tripTemplate = new DataTemplate();
-            var tripTemplateLoader = new av {
+            var tripTemplateLoader = new TripItemTemplate {
                 parentValues = new object[] { tripTemplate, OldTripList, content, this },
                 root = this
             };
@@ -169,8 +170,8 @@ namespace TelteRex.Views
 
                 // Each state has a paired icon and button: the first pair shows while ShowTrips is
                 // true, the second while it is false, so exactly one pair is visible per row.
-                layout.Children.Add(CreateStateLabel("\uF00C", false));
-                layout.Children.Add(CreateStateLabel("\uF00D", true));
+                layout.Children.Add(CreateStateLabel(IconFont.Check, false));
+                layout.Children.Add(CreateStateLabel(IconFont.Times, true));
                 // The help text describes the action a tap performs from the current state, so the
                 // visible-when-shown button offers hiding and the other offers showing.
                 layout.Children.Add(CreateTravelerButton("Tryck för att inte visa resor för denna person", false));
@@ -253,7 +254,7 @@ namespace TelteRex.Views
         /// <summary>
         /// Loads the traveller chip for the list above the trips.
         /// </summary>
-        private sealed class au
+        private sealed class TravelerItemTemplate
         {
             internal object[] parentValues;
             internal MyOldTripsPage root;
@@ -261,7 +262,7 @@ namespace TelteRex.Views
             internal object LoadDataTemplate() => root.CreateOldTravelerTemplate().CreateContent();
         }
 
-        private sealed partial class av
+        private sealed partial class TripItemTemplate
         {
             internal object[] parentValues;
             internal MyOldTripsPage root;

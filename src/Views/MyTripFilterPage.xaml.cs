@@ -109,9 +109,8 @@ namespace TelteRex.Views
 
         void TripList_ItemTapped(System.Object sender, Xamarin.Forms.ItemTappedEventArgs e)
         {
-            var lv = ((ListView)sender);
             // Clearing the selection lets the same row be tapped again.
-            lv.SelectedItem = null;
+            ((ListView)sender).SelectedItem = null;
         }
 
     }

@@ -8,6 +8,7 @@ using TelteRex.Platform;
 using TelteRex.ViewModels;
 using TelteRex.Models.Trips;
 using TelteRex.Models.Travelers;
+using TelteRex.Styles;
 using Xamarin.Forms.Internals;
 using AppContext = TelteRex.Platform.AppContext;
 using Trip = TelteRex.Models.Trips.Trip;
@@ -38,11 +39,11 @@ namespace TelteRex.Views
 
 		async void Traveler_Tapped(object sender, EventArgs e)
 		{
-				var s = sender as StackLayout;
-				if (s != null)
+				var layout = sender as StackLayout;
+				if (layout != null)
 				{
 					// Sets the fixed highlight colour on the tapped traveller's container.
-					s.BackgroundColor = Color.FromHex("#F95F62");
+					layout.BackgroundColor = Color.FromHex("#F95F62");
 				}
 		}
 		async void TripList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
@@ -85,7 +86,7 @@ namespace TelteRex.Views
                 {
                     FontFamily = "FontAwesome",
                     Size = Device.GetNamedSize(NamedSize.Subtitle, typeof(Label)),
-                    Glyph = "\uF0B0"
+                    Glyph = IconFont.Filter
                 }
             };
             filterItem.SetBinding(MenuItem.CommandProperty, "FilterCommand");
@@ -109,7 +110,7 @@ namespace TelteRex.Views
             TravelerList.SetBinding(ItemsView.ItemsSourceProperty, "Travelers");
 
             var travelerTemplate = new DataTemplate();
-            var travelerTemplateLoader = new be
+            var travelerTemplateLoader = new TravelerItemTemplate
             {
                 parentValues = new object[] { travelerTemplate, TravelerList, travelerStack, rootStack, this },
                 root = this
@@ -242,7 +243,7 @@ namespace TelteRex.Views
             Content = rootStack;
         }
 
-        private sealed partial class be {
+        private sealed partial class TravelerItemTemplate {
             internal object[] parentValues;
             internal MyTripsPage root;
             
@@ -320,7 +321,7 @@ namespace TelteRex.Views
             checkLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.EndAndExpand;
             // The text is a glyph code in the FontAwesome font set on this label; it draws as the
             // check icon only while that font family is loaded.
-            checkLabel.Text = "\uF00C";
+            checkLabel.Text = IconFont.Check;
             checkLabel.FontSize = global::Xamarin.Forms.Device.GetNamedSize(global::Xamarin.Forms.NamedSize.Small, typeof(global::Xamarin.Forms.Label));
             checkLabel.FontFamily = "FontAwesome";
             {
@@ -332,7 +333,7 @@ namespace TelteRex.Views
             checkLabel.Margin = new global::Xamarin.Forms.Thickness(0, 0, 0, 0);
             // Both icons are left out of the accessibility tree; the buttons below carry the
             // traveler's name and a help text, so a screen reader hears each row once.
-            checkLabel.SetValue(global::Xamarin.Forms.AutomationProperties.IsInAccessibleTreeProperty, (bool?)false);
+            checkLabel.SetValue(global::Xamarin.Forms.AutomationProperties.IsInAccessibleTreeProperty, false);
             stackLayout.Children.Add(checkLabel);
             global::Xamarin.Forms.Label crossLabel = new global::Xamarin.Forms.Label();
             {
@@ -346,7 +347,7 @@ namespace TelteRex.Views
             }
             crossLabel.VerticalOptions = global::Xamarin.Forms.LayoutOptions.Center;
             crossLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.EndAndExpand;
-            crossLabel.Text = "\uF00D";
+            crossLabel.Text = IconFont.Times;
             crossLabel.FontSize = global::Xamarin.Forms.Device.GetNamedSize(global::Xamarin.Forms.NamedSize.Small, typeof(global::Xamarin.Forms.Label));
             crossLabel.FontFamily = "FontAwesome";
             {
@@ -356,7 +357,7 @@ namespace TelteRex.Views
                 crossLabel.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, bindingBase);
             }
             crossLabel.Margin = new global::Xamarin.Forms.Thickness(0, 0, 0, 0);
-            crossLabel.SetValue(global::Xamarin.Forms.AutomationProperties.IsInAccessibleTreeProperty, (bool?)false);
+            crossLabel.SetValue(global::Xamarin.Forms.AutomationProperties.IsInAccessibleTreeProperty, false);
             stackLayout.Children.Add(crossLabel);
             global::Xamarin.Forms.Button hideButton = new global::Xamarin.Forms.Button();
             {
@@ -568,15 +569,15 @@ namespace TelteRex.Views
             // All icons are always added and share the one iconColor binding. Which of them appear
             // depends only on each bound flag. If several flags are true, several icons show side
             // by side; if none is true, only the text shows.
-            stateRow.Children.Add(CreateStateIcon("\uF274", "isStateBooked"));
-            stateRow.Children.Add(CreateStateIcon("\uF5E4", "isStateInCar"));
-            stateRow.Children.Add(CreateStateIcon("\uF058", "isStateDropOff"));
-            stateRow.Children.Add(CreateStateIcon("\uF06A", "isStateBom"));
-            stateRow.Children.Add(CreateStateIcon("\uF05E", "isStateCancelled"));
-            stateRow.Children.Add(CreateStateIcon("\uF4D7", "isStateOnTheWayToTraveler"));
-            stateRow.Children.Add(CreateStateIcon("\uF013", "isStateDefault"));
-            stateRow.Children.Add(CreateStateIcon("\uF057", "isStateLateCancelled"));
-            stateRow.Children.Add(CreateStateIcon("\uF059", "isStateUnknown"));
+            stateRow.Children.Add(CreateStateIcon(IconFont.CalendarCheck, "isStateBooked"));
+            stateRow.Children.Add(CreateStateIcon(IconFont.CarSide, "isStateInCar"));
+            stateRow.Children.Add(CreateStateIcon(IconFont.CheckCircle, "isStateDropOff"));
+            stateRow.Children.Add(CreateStateIcon(IconFont.ExclamationCircle, "isStateBom"));
+            stateRow.Children.Add(CreateStateIcon(IconFont.Ban, "isStateCancelled"));
+            stateRow.Children.Add(CreateStateIcon(IconFont.Route, "isStateOnTheWayToTraveler"));
+            stateRow.Children.Add(CreateStateIcon(IconFont.Cog, "isStateDefault"));
+            stateRow.Children.Add(CreateStateIcon(IconFont.TimesCircle, "isStateLateCancelled"));
+            stateRow.Children.Add(CreateStateIcon(IconFont.Help, "isStateUnknown"));
 
             var stateLabel = new Label
             {

@@ -65,14 +65,11 @@ namespace TelteRex.Views
             // TabView and page share one view model instance, so setting TabViewTitle here changes
             // the page Title bound in XAML.
             var selectedIndex = ((Xamarin.CommunityToolkit.UI.Views.TabView)sender).SelectedIndex;
-            int selectedIndexNumber = 0;
-
-            int.TryParse(selectedIndex.ToString(), out selectedIndexNumber);
 
          
 
             if(AppContext.Instance.MyGlobalTripsViewModel != null)
-                switch (selectedIndexNumber)
+                switch (selectedIndex)
                 {
                     // Index 0 is the first TabViewItem (upcoming trips); the title text matches
                     // that tab's Text so header and tab agree.

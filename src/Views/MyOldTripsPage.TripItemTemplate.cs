@@ -1,10 +1,11 @@
 using Xamarin.Forms;
+using TelteRex.Styles;
 
 namespace TelteRex.Views
 {
     public partial class MyOldTripsPage
     {
-        private sealed partial class av
+        private sealed partial class TripItemTemplate
         {
             /// <summary>
             /// Builds one ViewCell per list item. It creates a new control tree on every call, and
@@ -88,15 +89,15 @@ namespace TelteRex.Views
                 // All nine icons are always added, and each shows only while its bound flag is
                 // true. If the bound item raises more than one flag, several icons appear side by
                 // side. If it raises none, no icon appears, leaving only the description text.
-                statusLayout.Children.Add(CreateStatusIcon("\uF274", "isStateBooked"));
-                statusLayout.Children.Add(CreateStatusIcon("\uF5E4", "isStateInCar"));
-                statusLayout.Children.Add(CreateStatusIcon("\uF058", "isStateDropOff"));
-                statusLayout.Children.Add(CreateStatusIcon("\uF06A", "isStateBom"));
-                statusLayout.Children.Add(CreateStatusIcon("\uF05E", "isStateCancelled"));
-                statusLayout.Children.Add(CreateStatusIcon("\uF4D7", "isStateOnTheWayToTraveler"));
-                statusLayout.Children.Add(CreateStatusIcon("\uF013", "isStateDefault"));
-                statusLayout.Children.Add(CreateStatusIcon("\uF057", "isStateLateCancelled"));
-                statusLayout.Children.Add(CreateStatusIcon("\uF059", "isStateUnknown"));
+                statusLayout.Children.Add(CreateStatusIcon(IconFont.CalendarCheck, "isStateBooked"));
+                statusLayout.Children.Add(CreateStatusIcon(IconFont.CarSide, "isStateInCar"));
+                statusLayout.Children.Add(CreateStatusIcon(IconFont.CheckCircle, "isStateDropOff"));
+                statusLayout.Children.Add(CreateStatusIcon(IconFont.ExclamationCircle, "isStateBom"));
+                statusLayout.Children.Add(CreateStatusIcon(IconFont.Ban, "isStateCancelled"));
+                statusLayout.Children.Add(CreateStatusIcon(IconFont.Route, "isStateOnTheWayToTraveler"));
+                statusLayout.Children.Add(CreateStatusIcon(IconFont.Cog, "isStateDefault"));
+                statusLayout.Children.Add(CreateStatusIcon(IconFont.TimesCircle, "isStateLateCancelled"));
+                statusLayout.Children.Add(CreateStatusIcon(IconFont.Help, "isStateUnknown"));
 
                 var statusLabel = new Label
                 {
