@@ -30,17 +30,15 @@ namespace TelteRex.Views.Administration
 
         private void UserList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var item = sender as ListView;
-
             // Clearing the selection lets the same row be tapped again; row actions go through the
             // row buttons' commands.
-            item.SelectedItem = null;
+            (sender as ListView).SelectedItem = null;
         }
 
         private void UserList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            var item = sender as ListView;
-            var type = item.SelectedItem as UserViewModel;
+            var listView = sender as ListView;
+            var user = listView.SelectedItem as UserViewModel;
 
         }
     }

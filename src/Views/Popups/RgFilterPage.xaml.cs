@@ -85,7 +85,7 @@ namespace TelteRex.Views.Popups
         {
             // Both date pickers share this handler, and the sender tells which filter bound to
             // set.
-            if ((DatePicker)sender == endDatePicker)
+            if (sender == endDatePicker)
             {
                 _viewModel.EndDateFilter = args.NewDate;
             }
@@ -254,11 +254,10 @@ namespace TelteRex.Views.Popups
 
         private void addressListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var lstView = sender as ListView;
             // Clearing the selection stops a tapped row from staying highlighted. This raises
             // ItemSelected again with a null item. Checking an address is done through the row's
             // checkbox command.
-            lstView.SelectedItem = null;
+            (sender as ListView).SelectedItem = null;
         }
 
         private void addressListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)

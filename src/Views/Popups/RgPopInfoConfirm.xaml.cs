@@ -22,8 +22,8 @@ namespace TelteRex.Views.Popups
         /// Pop up - Shows an animation, two text controls and a button. Delegate (button press) for controlling page flow.
         /// </summary>
         /// <param name="Icon">JSON file name in the Animations folder</param>
-        /// <param name="sHeadline">First text fied, the bold one</param>
-        /// <param name="sMessage">Second test field, the smaller one</param>
+        /// <param name="sHeadline">First text field, the bold one</param>
+        /// <param name="sMessage">Second text field, the smaller one</param>
         /// <param name="sButton1Text">Button text</param>
         /// <param name="bBackgroundButton1">If false, the button text gets a darker colour</param>
         public RgPopInfoConfirm(string Icon = "", string sHeadline = "", string sMessage = "", string sButton1Text = "", bool bBackgroundButton1 = true)
